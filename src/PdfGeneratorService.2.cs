@@ -2,7 +2,6 @@ using iTextSharp.text;
 using iTextSharp.text.html.simpleparser;
 using iTextSharp.text.pdf;
 using SELVOTEC.Models.Application;
-using SELVOTEC.Models.SoloFund;
 using SELVOTEC.Services;
 using System.Collections.Generic;
 using System.Dynamic;

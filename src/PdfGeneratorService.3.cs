@@ -1,8 +1,6 @@
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using SELVOTEC.Models.Application;
-using SELVOTEC.Models.Application.Digilocker;
-using SELVOTEC.Process;
 using System;
 using System.Linq;
 using System.Net.Mime;

@@ -1,28 +1,14 @@
 using System.Collections.Generic;
 using System.Linq;
 using Dapper;
-using iText.Kernel.Pdf;
-using iText.Layout;
-using iText.Forms;
-using iText.Forms.Fields;
-using iText.Kernel.Font;
-using iText.Kernel.Geom;
-using iText.Kernel.Pdf.Action;
-using iText.Forms.Form.Element;
-using iText.Layout.Element;
-using iText.Kernel.Pdf.Canvas;
-using iText.Layout.Renderer;
-using iText.Layout.Properties;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
-using static iText.Layout.Renderer.CellRenderer;
 using SELVOTEC.Models.Application;
 using Serilog;
 
 
 public partial class PdfGeneratorService : IPdfGeneratorService
 {
-    static dynamic countrymaster;
 
 
     /// <summary>

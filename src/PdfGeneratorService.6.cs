@@ -529,7 +529,7 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         // Save and restore keep the black fill from changing colours used by later drawing on the
         // same canvas.
         canvas.SaveState();
-        canvas.SetColorFill(BaseColor.BLACK);
+        canvas.SetColorFill(BaseColor.Black);
         ColumnText.ShowTextAligned(
             canvas,
             Element.ALIGN_LEFT,
@@ -545,8 +545,8 @@ public partial class PdfGeneratorService : IPdfGeneratorService
     {
         // Save and restore keep the 0.5 line width and stroke colour local to this rectangle.
         canvas.SaveState();
-        canvas.SetLineWidth(0.5);
-        canvas.SetColorStroke(BaseColor.BLACK);
+        canvas.SetLineWidth(0.5f);
+        canvas.SetColorStroke(BaseColor.Black);
         canvas.Rectangle(x, y, width, height);
         canvas.Stroke();
         canvas.RestoreState();

@@ -80,29 +80,29 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         AddText(canvas, "CERTIFICATE OF REGISTRATION AS", BaseFont.CreateFont(BaseFont.TIMES_BOLD, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 20, color, Element.ALIGN_CENTER, 300, 640);
         AddText(canvas, "FOREIGN VENTURE CAPITAL INVESTOR\n\n", BaseFont.CreateFont(BaseFont.TIMES_BOLD, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 20, color, Element.ALIGN_CENTER, 300, 620);
         // The bullets sit at x 45, and the text they mark starts at 55.
-        AddText(canvas, "•", unicodeBaseFont, 12, BaseColor.BLACK, 0, 45, 580);
-        AddText(canvas, "In exercise of the powers conferred by sub-section (1A) of section 12 of the Securities and Exchange", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.BLACK, 0, 55, 580);
-        AddText(canvas, "Board of India Act, 1992 (the Act), (15 of 1992) read with the regulations made thereunder, the Board", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.BLACK, 0, 55, 565);
-        AddText(canvas, "hereby grants a certificate of registration to ", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.BLACK, 0, 55, 550);
+        AddText(canvas, "•", unicodeBaseFont, 12, BaseColor.Black, 0, 45, 580);
+        AddText(canvas, "In exercise of the powers conferred by sub-section (1A) of section 12 of the Securities and Exchange", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 55, 580);
+        AddText(canvas, "Board of India Act, 1992 (the Act), (15 of 1992) read with the regulations made thereunder, the Board", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 55, 565);
+        AddText(canvas, "hereby grants a certificate of registration to ", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 55, 550);
         // Starts at a fixed x of 270 so it follows the phrase that begins at 55. The position is
         // not measured from the text width.
-        AddText(canvas, "\"" + investorName + "\"", BaseFont.CreateFont(BaseFont.TIMES_BOLD, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.BLACK, 0, 270, 550);
-        AddText(canvas, "as a Foreign Venture Capital Investor subject to the conditiond specified in the Act and in the regulations", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.BLACK, 0, 55, 535);
-        AddText(canvas, "made thereunder.", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.BLACK, 0, 55, 520);
-        AddText(canvas, "•", unicodeBaseFont, 12, BaseColor.BLACK, 0, 45, 480);
-        AddText(canvas, "The Registration Number of the foreign venture capital investor is ", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.BLACK, 0, 55, 480);
+        AddText(canvas, "\"" + investorName + "\"", BaseFont.CreateFont(BaseFont.TIMES_BOLD, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 270, 550);
+        AddText(canvas, "as a Foreign Venture Capital Investor subject to the conditiond specified in the Act and in the regulations", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 55, 535);
+        AddText(canvas, "made thereunder.", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 55, 520);
+        AddText(canvas, "•", unicodeBaseFont, 12, BaseColor.Black, 0, 45, 480);
+        AddText(canvas, "The Registration Number of the foreign venture capital investor is ", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 55, 480);
         AddText(canvas, registrationNumber, BaseFont.CreateFont(BaseFont.TIMES_BOLD, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, color, 0, 380, 480);
-        AddText(canvas, "•", unicodeBaseFont, 12, BaseColor.BLACK, 0, 45, 440);
-        AddText(canvas, "The address of the foreign portfolio investor is", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.BLACK, 0, 55, 440);
+        AddText(canvas, "•", unicodeBaseFont, 12, BaseColor.Black, 0, 45, 440);
+        AddText(canvas, "The address of the foreign portfolio investor is", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 55, 440);
         AddText(canvas, investorAddress, BaseFont.CreateFont(BaseFont.TIMES_BOLD, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, color, 0, 55, 425);
-        AddText(canvas, "This certificate shall be valid till it is suspended, cancelled or surrendered in accordance with the", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.BLACK, 0, 55, 365);
-        AddText(canvas, "Securities and Exchange Board of India (Foreign Portfolio Investors) Regulations, 2019.", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.BLACK, 0, 55, 350);
-        AddText(canvas, "By Order", BaseFont.CreateFont(BaseFont.TIMES_BOLD, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.BLACK, 0, 380, 310);
-        AddText(canvas, "Digitally signed by", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.BLACK, 0, 380, 295);
+        AddText(canvas, "This certificate shall be valid till it is suspended, cancelled or surrendered in accordance with the", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 55, 365);
+        AddText(canvas, "Securities and Exchange Board of India (Foreign Portfolio Investors) Regulations, 2019.", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 55, 350);
+        AddText(canvas, "By Order", BaseFont.CreateFont(BaseFont.TIMES_BOLD, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 380, 310);
+        AddText(canvas, "Digitally signed by", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 380, 295);
         AddSignatureBlockToTemplate(canvas, date, place, signName, signDate, signReason);
-        AddText(canvas, "Issued on behalf of Securities and Exchange Board of India", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.BLACK, 1, 300, 125);
-        AddText(canvas, "The registration certificate is granted by the Designated Depository Participant on behalf of SEBI.", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.BLACK, 1, 300, 90);
-        AddText(canvas, "The FPI certificate details can be verified at https://www.sebi.gov.in Or https://www.depository.example", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.BLACK, 1, 300, 75);
+        AddText(canvas, "Issued on behalf of Securities and Exchange Board of India", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 1, 300, 125);
+        AddText(canvas, "The registration certificate is granted by the Designated Depository Participant on behalf of SEBI.", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 1, 300, 90);
+        AddText(canvas, "The FPI certificate details can be verified at https://www.sebi.gov.in Or https://www.depository.example", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 1, 300, 75);
     }
 
     /// <summary>
@@ -121,7 +121,7 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         canvas.EndText();
         // Resets the fill to black so that later drawing on the shared canvas is not left in the
         // last colour used.
-        canvas.SetColorFill(BaseColor.BLACK);
+        canvas.SetColorFill(BaseColor.Black);
     }
 
     /// <summary>

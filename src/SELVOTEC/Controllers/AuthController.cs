@@ -19,7 +19,6 @@ using SELVOTEC.Helpers;
 using SELVOTEC.Interfaces;
 using SELVOTEC.Models;
 using SELVOTEC.Services;
-using SELVOTEC.Settings;
 
 
 namespace SELVOTEC.Controllers
@@ -479,8 +478,8 @@ namespace SELVOTEC.Controllers
                 // ✅ Extract userId and email from session
                 var session = (OkObjectResult)sessionResult;
                 dynamic sessionData = session.Value;
-                int userId = sessionData.userId;
-                string email = sessionData.email;
+                int userId = sessionData.UserId;
+                string email = sessionData.Email;
 
                 if (string.IsNullOrEmpty(email))
                 {

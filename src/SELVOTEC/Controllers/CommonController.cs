@@ -143,7 +143,7 @@ namespace SELVOTEC.Controllers
         public async Task<IActionResult> GetPriorAssociations()
         {
             // The key uses an underscore, while the route uses a hyphen.
-            var response = await _masterRepository.GetMasterDataAsync("prior_associations");
+            var response = await _masterRepository.GetMasterDataAsync("prior_association");
             return response.ToActionResult();
         }
 

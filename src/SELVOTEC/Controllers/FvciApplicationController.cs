@@ -6,12 +6,10 @@ using SELVOTEC.DTOs.Fvci;
 using SELVOTEC.DTOs.Login;
 using SELVOTEC.Helpers;
 using SELVOTEC.Interfaces;
-using SELVOTEC.Interfaces.ATS;
 using SELVOTEC.Models;
 using SELVOTEC.Models.Fvci;
 using SELVOTEC.Repositories;
 using SELVOTEC.Services;
-using SELVOTEC.Validators;
 namespace SELVOTEC.Controllers
 {
     [Authorize]

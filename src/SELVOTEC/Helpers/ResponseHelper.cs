@@ -25,7 +25,7 @@ namespace SELVOTEC.Helpers
                                                    .ToList();
 
             return new ResponseObject<List<string>>(
-                statusCode: 400,
+                status: 400,
                 success: false,
                 message: "Validation failed",
                 data: errors

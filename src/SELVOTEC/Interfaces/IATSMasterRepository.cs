@@ -1,4 +1,3 @@
-using SELVOTEC.DTOs.Application;
 using SELVOTEC.Models;
 using SELVOTEC.Models.Fvci;
 

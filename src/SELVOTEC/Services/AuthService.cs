@@ -232,7 +232,7 @@ namespace SELVOTEC.Services
                 }
                 if (userId != 0)
                 {
-                    var markForgotFlag = await _userRepository.MarkUserAsForgotPasswordAsync(userId);
+                    var markForgotFlag = await _userRepository.MarkUserAsForgotPasswordAsync(userId, true);
                     if (!markForgotFlag)
                     {
                         _logger.LogWarning("Unable to mark user as forgot password for userId: {UserId}", userId);

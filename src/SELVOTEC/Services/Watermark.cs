@@ -21,7 +21,7 @@ namespace SELVOTEC.Services
             // DirectContentUnder places the text beneath the page content, so it does not cover
             // the page text.
             PdfContentByte cb = writer.DirectContentUnder;
-            Phrase p = new Phrase(_watermarkText, FontFactory.GetFont("Helvetica-Bold", 60, BaseColor.LIGHT_GRAY));
+            Phrase p = new Phrase(_watermarkText, FontFactory.GetFont("Helvetica-Bold", 60, BaseColor.LightGray));
             // These coordinates assume an A4 page of 595 by 842 points, so on other page sizes the
             // mark will be off-centre.
             float x = 297f; // Center of A4 width (595px / 2)

@@ -7,8 +7,7 @@ using Dapper;
 using SELVOTEC.Interfaces;
 using SELVOTEC.Models;
 using SELVOTEC.Models.Application;
-using static SELVOTEC.Controllers.FVCI.ProvidentFundApplicationController;
-using static SELVOTEC.Controllers.FVCI.SaveAllFvciFormController;
+using SELVOTEC.Models.Fvci;
 
 namespace SELVOTEC.Repositories.Fvci
 {

@@ -1,19 +1,17 @@
 using Microsoft.Data.SqlClient;
-using Microsoft.OpenApi;
 using SELVOTEC.Base_Repo;
 using SELVOTEC.Common;
 using SELVOTEC.Data;
 using SELVOTEC.Interfaces;
-using SELVOTEC.Interfaces.Fvci;
 using SELVOTEC.Models.Application;
-using SELVOTEC.Models.User;
-using static SELVOTEC.Models.Common.Response;
+using SELVOTEC.Models.Fvci;
+using User = SELVOTEC.Common.ObjectHelper;
+using SELVOTEC.Models.Common;
 
 namespace SELVOTEC.Repositories.Fvci
 {
     public partial class ApplicationRepository : SELVOTEC.Interfaces.IApplicationRepository
     {
-        private readonly DBContextDapper _dbContext;
         public async Task<Models.Application.Application?> GetFvciApplicationByIdAsync(int userId, string applicationId)
         {
             Models.Application.Application appInfo = new Models.Application.Application();
@@ -24,7 +22,7 @@ namespace SELVOTEC.Repositories.Fvci
                 {
                     string safeApplicationId = applicationId.Replace("'", "''");
                     BaseRepo baseRepo = new BaseRepo(_dbContext);
-                    appInfo.UserId = userId.ToString();
+                    appInfo.UserId = userId;
                     appInfo = await baseRepo.GetAsync<Models.Application.Application>($"SELECT * FROM [Fvci].[UserApplication] WHERE UserId = {userId} and ApplicationId = '{safeApplicationId}';");
                     var personalDetail = await baseRepo.SelectAsync<PersonalDetail>($"SELECT * FROM [Fvci].[PersonalDetail] WHERE UserId = {userId} and ApplicationId = '{safeApplicationId}';");
                     if (!User.IsNullOrEmpty(personalDetail))

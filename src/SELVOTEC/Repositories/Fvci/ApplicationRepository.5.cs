@@ -266,7 +266,7 @@ namespace SELVOTEC.Repositories.Fvci
                     _ = LogsRepository.SaveLog(
                         activity: "FVCI application updated via stored procedure",
                         description: "[FVCI28Web_editApplicationForm_sp]",
-                        userId: applicationData.UserId ?? "system",
+                        userId: applicationData.UserId.ToString(),
                         userIP: "",
                         actionName: "UpdateApplication",
                         serviceName: "FVCI",

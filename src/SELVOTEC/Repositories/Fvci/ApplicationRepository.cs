@@ -1,6 +1,5 @@
 using SELVOTEC.Data;
 using SELVOTEC.Interfaces;
-using SELVOTEC.Models.Db.Fvci;
 
 namespace SELVOTEC.Repositories.Fvci;
 

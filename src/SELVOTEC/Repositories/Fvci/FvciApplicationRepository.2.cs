@@ -9,9 +9,6 @@ namespace SELVOTEC.Repositories.Fvci
 {
     public partial class FvciApplicationRepository : IFvciApplicationRepository
     {
-        private readonly DBContextDapper _dbContext;
-        private readonly string _schemaName;
-        private readonly ILogger<FvciApplicationRepository> _logger;
 
         public async Task UpdateKycDocumentsAsync(string applicationId, FvciKycDocument kycDocuments)
         {

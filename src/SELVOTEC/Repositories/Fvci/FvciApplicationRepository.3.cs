@@ -11,9 +11,6 @@ namespace SELVOTEC.Repositories.Fvci
 {
     public partial class FvciApplicationRepository : IFvciApplicationRepository
     {
-        private readonly DBContextDapper _dbContext;
-        private readonly string _schemaName;
-        private readonly ILogger<FvciApplicationRepository> _logger;
 
         #region PrivateMethods
 

@@ -1,12 +1,8 @@
-using SELVOTEC.CommonFunctions;
 using SELVOTEC.Data;
 using SELVOTEC.DTOs;
 using SELVOTEC.DTOs.Fvci;
-using SELVOTEC.Enums;
-using SELVOTEC.Exceptions;
 using SELVOTEC.Helpers;
 using SELVOTEC.Interfaces;
-using SELVOTEC.Mappers;
 using SELVOTEC.Models;
 using Dapper;
 using Microsoft.Extensions.Logging;

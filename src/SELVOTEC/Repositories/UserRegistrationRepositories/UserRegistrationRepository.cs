@@ -4,7 +4,6 @@ using SELVOTEC.Helpers;
 using Microsoft.Extensions.Configuration;
 using System.Data;
 using SELVOTEC.Interfaces;
-using SELVOTEC.Exceptions;
 using Microsoft.Extensions.Logging;
 using System.Collections.Generic;
 using SELVOTEC.DTOs.Registration;
@@ -42,10 +41,10 @@ namespace SELVOTEC.Repositories.UserRegistrationRepositories
             {
                 _logger.LogInformation("Starting registration for user: {Email}", user.email_id);
 
-                // Both hashes are made from the same plain password; only the isNewPassword flag
+                // Both hashes are made from the same plain password; only the useMd5 flag
                 // differs between them.
                 var hashedPassword = _passwordHasher.HashPassword(user.password, false);
-                var hashedNewPassword = _passwordHasher.HashPassword(user.password, isNewPassword: true);
+                var hashedNewPassword = _passwordHasher.HashPassword(user.password, useMd5: true);
                 // This id is the Windows time zone name; on a host that only knows IANA ids the
                 // lookup can throw, which lands in the catch and returns an ERROR result.
                 var indiaTimeZone = TimeZoneInfo.FindSystemTimeZoneById("India Standard Time");

@@ -1,0 +1,7 @@
+namespace SELVOTEC.DTOs.DecryptToken
+{
+    public class DecryptRequestDto
+    {
+        public string encryptedToken { get; set; }
+    }
+}

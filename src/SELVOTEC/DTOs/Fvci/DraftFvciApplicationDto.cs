@@ -1,0 +1,10 @@
+namespace SELVOTEC.DTOs.Fvci
+{
+    /// <summary>
+    /// A draft FVCI application as sent by the client.
+    /// </summary>
+    public class DraftFvciApplicationDto
+    {
+        public int UserId { get; set; }
+    }
+}
