@@ -104,7 +104,7 @@ public sealed class AppFixture : IDisposable
         email_id = email,
         password,
         number = Random.Shared.NextInt64(9_000_000_000, 9_999_999_999).ToString(),
-        user_as = "FPI_NONINDIVIDUAL",
+        user_as = 1,
         entity_name = "Blue Fund",
         user_name_fpi_app = "Anna Smith",
         city = "London",
