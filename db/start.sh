@@ -33,6 +33,6 @@ GRANT ALL PRIVILEGES ON selvotec.* TO 'selvotec'@'127.0.0.1', 'selvotec'@'localh
 GRANT ALL PRIVILEGES ON Fvci.* TO 'selvotec'@'127.0.0.1', 'selvotec'@'localhost';
 SQL
 for f in schema procedures seed; do
-    for file in "$here/$f".sql "$here/$f".*.sql; do [ -f "$file" ] && sql dbo < "$file"; done
+    for file in "$here/$f".sql "$here/$f".*.sql; do if [ -f "$file" ]; then sql dbo < "$file"; fi; done
 done
 echo "MariaDB ready on 127.0.0.1:$port (data in $dir)"
