@@ -143,14 +143,14 @@ public partial class PdfGeneratorService : IPdfGeneratorService
 
         // Header row for the eight-column table. Every header cell uses the same arguments, so all
         // headings render with identical styling.
-        AddTableCell(outerTable, "Sr. No", true, 1, 5, 160);
-        AddTableCell(outerTable, "Name", true, 1, 5, 160);
-        AddTableCell(outerTable, "Relations hip with Applicant (i.e. any promoters, directors, Signatory etc.)", true, 1, 5, 160);
-        AddTableCell(outerTable, "PAN (if applicable)", true, 1, 5, 160);
-        AddTableCell(outerTable, "Nationality /Country of Residence", true, 1, 5, 160);
-        AddTableCell(outerTable, "Date of Birth (DD/MM/YYYY)", true, 1, 5, 160);
-        AddTableCell(outerTable, "Residential/ Registered Address", true, 1, 5, 160);
-        AddTableCell(outerTable, "Government issued identity document number (example driving license)", true, 1, 5, 160);
+        AddTableCell(outerTable, "Sr. No", true, 1, 1, 160);
+        AddTableCell(outerTable, "Name", true, 1, 1, 160);
+        AddTableCell(outerTable, "Relations hip with Applicant (i.e. any promoters, directors, Signatory etc.)", true, 1, 1, 160);
+        AddTableCell(outerTable, "PAN (if applicable)", true, 1, 1, 160);
+        AddTableCell(outerTable, "Nationality /Country of Residence", true, 1, 1, 160);
+        AddTableCell(outerTable, "Date of Birth (DD/MM/YYYY)", true, 1, 1, 160);
+        AddTableCell(outerTable, "Residential/ Registered Address", true, 1, 1, 160);
+        AddTableCell(outerTable, "Government issued identity document number (example driving license)", true, 1, 1, 160);
 
 
         // These index cells fill the second row. The table wraps cells into rows in the order they
@@ -204,18 +204,18 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         // Either one falls back to an empty list, so its table prints only its header row.
         var BO = data.anextureForm?.BeneficialOwners ?? new List<BeneficialOwner>();
         var MS = data.anextureForm?.MaterialShareholderRows ?? new List<MaterialShareholderRow>();
-        AddTableCell(outerTable, "Name of Direct/Beneficial Owner", true, 1, 5, 100);
-        AddTableCell(outerTable, "Direct / Indirect stake", true, 1, 5, 100);
-        AddTableCell(outerTable, "Names of the Indirect entity(ies) through which the stake in the FVCI is held indirectly", true, 1, 5, 100);
-        AddTableCell(outerTable, "Country of Incorporation /Nationality", true, 1, 5, 100);
-        AddTableCell(outerTable, "Percentage stake held in the applicant", true, 1, 5, 100);
-        AddTableCell(outerTable, "Individual/Non-Individual", true, 1, 5, 100);
+        AddTableCell(outerTable, "Name of Direct/Beneficial Owner", true, 1, 1, 100);
+        AddTableCell(outerTable, "Direct / Indirect stake", true, 1, 1, 100);
+        AddTableCell(outerTable, "Names of the Indirect entity(ies) through which the stake in the FVCI is held indirectly", true, 1, 1, 100);
+        AddTableCell(outerTable, "Country of Incorporation /Nationality", true, 1, 1, 100);
+        AddTableCell(outerTable, "Percentage stake held in the applicant", true, 1, 1, 100);
+        AddTableCell(outerTable, "Individual/Non-Individual", true, 1, 1, 100);
 
         foreach (var details in MS)
         {
             AddTableCell(outerTable, details?.NameOfBeneficialOwner ?? string.Empty, false, 1, 1, 25);
             AddTableCell(outerTable, details?.DirectIndirectStake, false, 1, 1, 25);
-            AddTableCell(outerTable, details?.NameOfBeneficialOwner ?? string.Empty, false, 1, 1, 25);
+            AddTableCell(outerTable, details?.NameOfEntities ?? string.Empty, false, 1, 1, 25);
             // Same lookup as for nationality, here on the country of incorporation or nationality.
             // Missing data gives a blank cell.
             string countryName = countrymaster != null ? (((IEnumerable<dynamic>)countrymaster).FirstOrDefault(j => (string)j.country_code == details?.CountryOfIncorporationOrNationality?.name)?.country_name ?? string.Empty) : string.Empty;
@@ -239,11 +239,11 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         outerTable = new PdfPTable(5);
         outerTable.WidthPercentage = 80;
 
-        AddTableCell(outerTable, "Name of Beneficial owner", true, 1, 5, 150);
-        AddTableCell(outerTable, "Method of Control (Give Details including names of the intermediate structures, if any, through which control is exercised)", true, 1, 5, 150);
-        AddTableCell(outerTable, "Country of Incorporation / Nationality", true, 1, 5, 150);
-        AddTableCell(outerTable, "Percentage control on the applicant, if applicable", true, 1, 5, 150);
-        AddTableCell(outerTable, "Individual/Non-Individual", true, 1, 5, 150);
+        AddTableCell(outerTable, "Name of Beneficial owner", true, 1, 1, 150);
+        AddTableCell(outerTable, "Method of Control (Give Details including names of the intermediate structures, if any, through which control is exercised)", true, 1, 1, 150);
+        AddTableCell(outerTable, "Country of Incorporation / Nationality", true, 1, 1, 150);
+        AddTableCell(outerTable, "Percentage control on the applicant, if applicable", true, 1, 1, 150);
+        AddTableCell(outerTable, "Individual/Non-Individual", true, 1, 1, 150);
 
         // Each owner adds exactly five cells, matching the five-column table.
         foreach (var details in BO)

@@ -314,7 +314,7 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         // Row 3: Proof of Address
         AddTableCell(table, "b)", false, height: 25);
         AddTableCell(table, "Proof of Address (POA)", false, height: 25);
-        AddTableCell(table, data.ekycForm?.proofOfIdentity, false, height: 25); // Fill dynamically
+        AddTableCell(table, data.ekycForm?.proofOfAddress, false, height: 25); // Fill dynamically
 
         document.Add(table);
     }

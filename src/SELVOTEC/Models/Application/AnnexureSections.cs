@@ -21,7 +21,9 @@ namespace SELVOTEC.Models.Application
         public int? investorEntityType { get; set; }
         public int? eligible23A { get; set; }
         public List<SeggregatedPortfolio>? seggPortfolio { get; set; }
-        public List<Manager>? managerDetails { get; set; }
+        /// <summary>Same list as <see cref="Managers"/>.</summary>
+        [JsonIgnore]
+        public List<Manager>? managerDetails { get => Managers; set => Managers = value; }
         /// <summary>Same list as <see cref="BeneficialOwners"/>.</summary>
         [JsonIgnore]
         public List<BeneficialOwner>? beneficialOwners { get => BeneficialOwners; set => BeneficialOwners = value; }

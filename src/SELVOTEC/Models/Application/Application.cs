@@ -56,9 +56,15 @@ namespace SELVOTEC.Models.Application
         /// <summary>Same value as <see cref="ApplicationId"/>, under the name the form-A procedures use.</summary>
         [JsonIgnore]
         public string? applicationId { get => ApplicationId; set => ApplicationId = value; }
-        public Ekyc? eKyc { get; set; }
-        public RegistrationForm? regForm { get; set; }
-        public DeclarationAndUndertakingForm? declarationForm { get; set; }
+        /// <summary>Same section as <see cref="ekycForm"/>, under the name the form-A reader uses.</summary>
+        [JsonIgnore]
+        public Ekyc? eKyc { get => ekycForm; set => ekycForm = value; }
+        /// <summary>Same section as <see cref="registrationForm"/>.</summary>
+        [JsonIgnore]
+        public RegistrationForm? regForm { get => registrationForm; set => registrationForm = value; }
+        /// <summary>Same section as <see cref="declarationAndUndertakingForm"/>.</summary>
+        [JsonIgnore]
+        public DeclarationAndUndertakingForm? declarationForm { get => declarationAndUndertakingForm; set => declarationAndUndertakingForm = value; }
         public List<InformationOfSaSmFvciApplicant>? InformationOfSaSmFvciApplicant { get; set; }
         public List<ApplicantOtherName>? applicantOtherName { get; set; }
         public List<ApplicantType>? applicantType { get; set; }
