@@ -46,3 +46,7 @@ INSERT INTO dbo.role_permissions (role_id, permission_id) VALUES
 -- First admin; its password is Admin@123 (PBKDF2-SHA256, 100000 iterations, as PasswordHasher makes it).
 INSERT INTO dbo.users (email_id, user_nm, entity_nm, new_password, role_id, dp_id) VALUES
     ('admin@portal.example', 'Portal Admin', 'Selvotec', 'AQIDBAUGBwgJCgsMDQ4PEA==:7gQDaNbD2TJ9Tv/U3z+oOOw+byXCRpvOoV5EbjMrc1w=', 1, NULL);
+
+-- A DDP user of DDP 1 for the FVCI workflow; its password is Ddp@1234 (PBKDF2-SHA256, 100000 iterations).
+INSERT INTO dbo.users (email_id, user_nm, entity_nm, new_password, role_id, dp_id) VALUES
+    ('ddp1@portal.example', 'DDP One Reviewer', 'Deutsche Bank AG - DDP', 'ERITFBUWFxgZGhscHR4fIA==:m/e56O/ZjhRbMpRdsrx+Whxyc1oopN481EamDIyU230=', 2, 1);

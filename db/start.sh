@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Starts a throwaway MariaDB on 127.0.0.1 in sql_mode=MSSQL and loads db/schema*.sql, procedures*.sql, seed*.sql.
+# Starts a throwaway MariaDB on 127.0.0.1 in sql_mode=MSSQL and loads db/schema.sql, procedures.sql, seed.sql.
 # Usage: db/start.sh [data-folder] [port]   (defaults: /tmp/selvotec-db 3307). Any old data in the folder is dropped.
 set -euo pipefail
 here="$(cd "$(dirname "$0")" && pwd)"
@@ -32,7 +32,5 @@ GRANT ALL PRIVILEGES ON dbo.* TO 'selvotec'@'127.0.0.1', 'selvotec'@'localhost';
 GRANT ALL PRIVILEGES ON selvotec.* TO 'selvotec'@'127.0.0.1', 'selvotec'@'localhost';
 GRANT ALL PRIVILEGES ON Fvci.* TO 'selvotec'@'127.0.0.1', 'selvotec'@'localhost';
 SQL
-for f in schema procedures seed; do
-    for file in "$here/$f".sql "$here/$f".*.sql; do if [ -f "$file" ]; then sql dbo < "$file"; fi; done
-done
+for f in schema procedures seed; do sql dbo < "$here/$f.sql"; done
 echo "MariaDB ready on 127.0.0.1:$port (data in $dir)"

@@ -44,9 +44,9 @@ public partial class PdfGeneratorService : IPdfGeneratorService
     {
         using (MemoryStream memoryStream = new MemoryStream())
         {
-            string templatePath = _configuration["CertificateTemaplatePath"];
+            string templatePath = Path.Combine(_configuration[Microsoft.AspNetCore.Hosting.WebHostDefaults.ContentRootKey] ?? "", _configuration["CertificateTemaplatePath"]);
 
-            // The template path comes from configuration, and the reader opens that file.
+            // The template path comes from configuration and is resolved against the content root.
             PdfReader pdfReader = new PdfReader(templatePath);
             using (PdfStamper pdfStamper = new PdfStamper(pdfReader, memoryStream))
             {

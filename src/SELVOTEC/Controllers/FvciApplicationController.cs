@@ -457,7 +457,7 @@ namespace SELVOTEC.Controllers
                     return Unauthorized(ResponseHelper.CreateResponse(System.Net.HttpStatusCode.Unauthorized, false, "Invalid user role."));
                 }
 
-                if (status.Equals("reject", StringComparison.OrdinalIgnoreCase) && string.IsNullOrWhiteSpace(remarks))
+                if (status.StartsWith("reject", StringComparison.OrdinalIgnoreCase) && string.IsNullOrWhiteSpace(remarks))
                 {
                     return BadRequest(ResponseHelper.CreateResponse(System.Net.HttpStatusCode.BadRequest, false, "Remarks are mandatory when rejecting an application."));
                 }

@@ -104,6 +104,9 @@ namespace SELVOTEC.Repositories.Fvci
                         appInfo.DocumentJsonfile = null;
                     }
                     appInfo.DocumentInformationStatus = (await GetSectionMasterStatus(userId, applicationId, ApplicationSectionMaster.Documents.GetEnumDescription()))?.SectionStatus;
+                    var form = await GetApplicationByIdAsync(applicationId);
+                    (appInfo.ekycForm, appInfo.registrationForm, appInfo.declarationAndUndertakingForm, appInfo.anextureForm) = (form.ekycForm, form.registrationForm, form.declarationAndUndertakingForm, form.anextureForm);
+                    appInfo.fvciKycDocument = (await _dbContext.QueryAsync<FvciKycDocument>("exec sp_GetKycDocuments @ApplicationId", new { ApplicationId = applicationId })).ToList();
                     return appInfo;
                 }
                 else

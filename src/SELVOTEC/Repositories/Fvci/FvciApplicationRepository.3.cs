@@ -227,7 +227,7 @@ namespace SELVOTEC.Repositories.Fvci
             try
             {
                 // If user is DDP and status is rejected, revert to the previous stage and set status to pending (3)
-                if (role_code == "DDP" && status.ToLower() == "rejected")
+                if (role_code == "DDP" && status.ToLower().StartsWith("reject"))
                 {
                     // The application is looked up only among those this user and role can list.
                     // If it is absent there, or the list call returned null after an error, the
