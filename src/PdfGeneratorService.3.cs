@@ -185,8 +185,8 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         // The entity type is matched as an exact, case-sensitive single-letter code. A null, empty
         // or unrecognised code takes the final branch, which lists every option with none ticked.
         string typeOfEntity = data.ekycForm?.TypeOfEntity;
-        // Each branch prints the ticked option first, followed by the unticked entries with a
-        // seven-space lead-in that stands in for the missing tick.
+        // Each branch lists the six options in order, the chosen one ticked in its place and the
+        // others with a seven-space lead-in that stands in for the missing tick.
         if(typeOfEntity == "R")
         {
             Phrase tick1 = new Phrase("✓ ", unicodeFont);
@@ -216,7 +216,6 @@ public partial class PdfGeneratorService : IPdfGeneratorService
             paragraph.IndentationLeft = leftMargin + 10;
             paragraph.IndentationRight = leftMargin + 10;
 
-            document.Add(paragraph);
             AddParagraph(document, "       1) Private Company (R)", arialFont, leftMargin);
             document.Add(paragraph);
             AddParagraph(document, "       3) Body Corporate (D)", arialFont, leftMargin);
@@ -236,7 +235,6 @@ public partial class PdfGeneratorService : IPdfGeneratorService
             paragraph.IndentationLeft = leftMargin + 10;
             paragraph.IndentationRight = leftMargin + 10;
 
-            document.Add(paragraph);
             AddParagraph(document, "       1) Private Company (R)", arialFont, leftMargin);
             AddParagraph(document, "       2) Public Company (U)", arialFont, leftMargin);
             document.Add(paragraph);
@@ -256,7 +254,6 @@ public partial class PdfGeneratorService : IPdfGeneratorService
             paragraph.IndentationLeft = leftMargin + 10;
             paragraph.IndentationRight = leftMargin + 10;
 
-            document.Add(paragraph);
             AddParagraph(document, "       1) Private Company (R)", arialFont, leftMargin);
             AddParagraph(document, "       2) Public Company (U)", arialFont, leftMargin);
             AddParagraph(document, "       3) Body Corporate (D)", arialFont, leftMargin);
@@ -275,20 +272,18 @@ public partial class PdfGeneratorService : IPdfGeneratorService
             paragraph.IndentationLeft = leftMargin + 10;
             paragraph.IndentationRight = leftMargin + 10;
 
-            document.Add(paragraph);
             AddParagraph(document, "       1) Private Company (R)", arialFont, leftMargin);
             AddParagraph(document, "       2) Public Company (U)", arialFont, leftMargin);
             AddParagraph(document, "       3) Body Corporate (D)", arialFont, leftMargin);
             AddParagraph(document, "       4) Financial Institution (S)", arialFont, leftMargin);
             document.Add(paragraph);
-            AddParagraph(document, "       5) Non-Government Organisation (N)", arialFont, leftMargin);
             AddParagraph(document, "       6) Charitable Organisation (C)", arialFont, leftMargin);
         }
         else if (typeOfEntity == "C")
         {
 
             Phrase tick1 = new Phrase("✓ ", unicodeFont);
-            Phrase content1 = new Phrase("6) Charitable Organisation (C", arialFont);
+            Phrase content1 = new Phrase("6) Charitable Organisation (C)", arialFont);
 
             Paragraph paragraph = new Paragraph();
             paragraph.Add(tick1);
@@ -296,7 +291,6 @@ public partial class PdfGeneratorService : IPdfGeneratorService
             paragraph.IndentationLeft = leftMargin + 10;
             paragraph.IndentationRight = leftMargin + 10;
 
-            document.Add(paragraph);
             AddParagraph(document, "       1) Private Company (R)", arialFont, leftMargin);
             AddParagraph(document, "       2) Public Company (U)", arialFont, leftMargin);
             AddParagraph(document, "       3) Body Corporate (D)", arialFont, leftMargin);
@@ -337,10 +331,9 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         document.Add(new Paragraph(" "));
         AddRegulatoryTable(document, data);
         document.Add(new Paragraph(" "));
-        // registrationForm is dereferenced without a null check here, so it must be present by
-        // this point. Any non-null ThroughGlobalCustodian value prints "Yes", whatever that value
-        // holds.
-        AddParagraph(document, "18. Whether the applicant is coming through Global Custodian? " + (data.registrationForm.ThroughGlobalCustodian != null ? "Yes" : "No"), arialBoldFont, leftMargin);
+        // A missing registration form prints "No". Any non-null ThroughGlobalCustodian value prints
+        // "Yes", whatever that value holds.
+        AddParagraph(document, "18. Whether the applicant is coming through Global Custodian? " + (data.registrationForm?.ThroughGlobalCustodian != null ? "Yes" : "No"), arialBoldFont, leftMargin);
         document.Add(new Paragraph(" "));
         AddCustodianTable(document, data);
         document.Add(new Paragraph(" "));

@@ -431,9 +431,9 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         AddTableCellForSmallSize(table, "Registered/associated as", true, height: 30);
         AddTableCellForSmallSize(table, "SEBI Registration No.(If applicable)", true, height: 30);
         AddTableCellForSmallSize(table, "Period of registration", true, height: 30);
-        // Every prior association row needs a RegistrationPeriod with at least two elements. The
-        // period prints as "first-second".
-        foreach (var row in data.registrationForm.PriorAssiciationRows)
+        // A missing registration form prints the header row alone. Every prior association row
+        // needs a RegistrationPeriod with at least two elements. The period prints as "first-second".
+        foreach (var row in data.registrationForm?.PriorAssiciationRows ?? new List<SELVOTEC.Models.Application.PriorAssociationRow>())
         {
             AddTableCellForSmallSize(table, row.EntityName ?? string.Empty, false, height: 30);
             AddTableCellForSmallSize(table, row.RegistrationType ?? string.Empty, false, height: 30);

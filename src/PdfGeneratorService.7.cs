@@ -47,7 +47,7 @@ public partial class PdfGeneratorService : IPdfGeneratorService
             string templatePath = Path.Combine(_configuration[Microsoft.AspNetCore.Hosting.WebHostDefaults.ContentRootKey] ?? "", _configuration["CertificateTemaplatePath"]);
 
             // The template path comes from configuration and is resolved against the content root.
-            PdfReader pdfReader = new PdfReader(templatePath);
+            using PdfReader pdfReader = new PdfReader(templatePath);
             using (PdfStamper pdfStamper = new PdfStamper(pdfReader, memoryStream))
             {
                 // Draws on page 1 above the template's own content, so the stamped text is never
@@ -93,16 +93,16 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         AddText(canvas, "The Registration Number of the foreign venture capital investor is ", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 55, 480);
         AddText(canvas, registrationNumber, BaseFont.CreateFont(BaseFont.TIMES_BOLD, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, color, 0, 380, 480);
         AddText(canvas, "•", unicodeBaseFont, 12, BaseColor.Black, 0, 45, 440);
-        AddText(canvas, "The address of the foreign portfolio investor is", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 55, 440);
+        AddText(canvas, "The address of the foreign venture capital investor is", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 55, 440);
         AddText(canvas, investorAddress, BaseFont.CreateFont(BaseFont.TIMES_BOLD, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, color, 0, 55, 425);
         AddText(canvas, "This certificate shall be valid till it is suspended, cancelled or surrendered in accordance with the", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 55, 365);
-        AddText(canvas, "Securities and Exchange Board of India (Foreign Portfolio Investors) Regulations, 2019.", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 55, 350);
+        AddText(canvas, "Securities and Exchange Board of India (Foreign Venture Capital Investors) Regulations, 2000.", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 55, 350);
         AddText(canvas, "By Order", BaseFont.CreateFont(BaseFont.TIMES_BOLD, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 380, 310);
         AddText(canvas, "Digitally signed by", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 380, 295);
         AddSignatureBlockToTemplate(canvas, date, place, signName, signDate, signReason);
         AddText(canvas, "Issued on behalf of Securities and Exchange Board of India", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 1, 300, 125);
         AddText(canvas, "The registration certificate is granted by the Designated Depository Participant on behalf of SEBI.", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 1, 300, 90);
-        AddText(canvas, "The FPI certificate details can be verified at https://www.sebi.gov.in Or https://www.depository.example", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 1, 300, 75);
+        AddText(canvas, "The FVCI certificate details can be verified at https://www.sebi.gov.in Or https://www.depository.example", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 1, 300, 75);
     }
 
     /// <summary>

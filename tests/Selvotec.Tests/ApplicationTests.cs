@@ -12,7 +12,7 @@ public class ApplicationTests(AppFixture app)
 {
     private static object Country(string code) => new { short_code = code };
 
-    private static object Ekyc(string name) => new
+    private static object Ekyc(string name, string typeOfEntity = "R") => new
     {
         Name = name,
         DateOfIncorporation = "2015-03-04T00:00:00",
@@ -23,7 +23,7 @@ public class ApplicationTests(AppFixture app)
         CommunicationAddress = "resident",
         proofOfIdentity = "Passport",
         proofOfAddress = "UtilityBill",
-        TypeOfEntity = "R",
+        TypeOfEntity = typeOfEntity,
         taxResidencyRows = new[] { new { TRCNo = "TRC77", Country = Country("GBR") } },
         applicantOtherName = new { OtherNameRadio = false },
         registeredOffice = new { RegisteredFlatNum = "Flat9", RegisteredTownName = "Londinium", RegisteredCountryName = Country("GBR") },
@@ -129,12 +129,15 @@ public class ApplicationTests(AppFixture app)
     }
 
     [Fact]
-    public async Task An_applicant_cannot_save_a_second_application()
+    public async Task An_applicant_can_save_their_application_again_but_not_a_second_one()
     {
-        var (client, _) = await Saved();
+        var (client, id) = await Saved();
 
+        var again = await client.PostAsJsonAsync("/api/application/SaveOrUpdateApplication", new { applicationId = id, ekycForm = Ekyc("Red Fund") });
         var second = await client.PostAsJsonAsync("/api/application/SaveOrUpdateApplication", FullApplication());
 
+        Assert.Equal(HttpStatusCode.OK, again.StatusCode);
+        Assert.Equal("Red Fund", (string)(await Read(client, id))["ekycForm"]["name"]);
         Assert.Equal(HttpStatusCode.InternalServerError, second.StatusCode);
         Assert.Contains("Already Form Exist", (string)(await AppFixture.Json(second))["data"]);
     }
@@ -149,6 +152,19 @@ public class ApplicationTests(AppFixture app)
         foreach (var value in new[] { "Blue Fund", "LimitedPartnership", "Londinium", "United Kingdom", "ops@bluefund.example",
                      "BlueCapital", "UtilityBill", "Deutsche Bank AG", "HDFC Bank", "OldFund", "Edinburgh" })
             Assert.Contains(value, text);
+    }
+
+    [Fact]
+    public async Task Form_A_without_a_registration_form_ticks_the_entity_type_once_in_its_place()
+    {
+        var client = app.Client(await app.NewApplicant("typeN"));
+        var saved = await client.PostAsJsonAsync("/api/application/SaveOrUpdateApplication", new { ekycForm = Ekyc("Ngo Fund", "N") });
+        string id = (string)(await AppFixture.Json(saved))["data"]["applicationId"];
+
+        string text = await PdfText(await client.PostAsync("/api/pdf/GenerateAndDownload?applicationId=" + id, null));
+
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(text, "Non-Government Organisation"));
+        Assert.True(text.IndexOf("Financial Institution") < text.IndexOf("Non-Government Organisation"));
     }
 
     [Fact]
