@@ -17,7 +17,11 @@ namespace Microsoft.Data.SqlClient
     {
         internal readonly MySqlConnection Inner;
 
-        public SqlConnection(string connectionString) => Inner = new MySqlConnection(connectionString);
+        public SqlConnection(string connectionString)
+        {
+            Inner = new MySqlConnection(connectionString);
+            Inner.StateChange += (_, change) => OnStateChange(change);
+        }
 
         [AllowNull]
         public override string ConnectionString { get => Inner.ConnectionString; set => Inner.ConnectionString = value; }

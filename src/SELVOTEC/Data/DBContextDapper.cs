@@ -227,10 +227,10 @@ namespace SELVOTEC.Data
                     return await connection.QueryMultipleAsync(sql, parameters, transaction, commandType: commandType);
                 }
 
-                using (var connection = CreateNewConnection())
-                {
-                    return await connection.QueryMultipleAsync(sql, parameters, commandType: commandType);
-                }
+                // Left closed here: Dapper opens it, and the returned reader closes it when disposed,
+                // so the result sets can still be read after this method returns.
+                var newConnection = CreateConnection();
+                return await newConnection.QueryMultipleAsync(sql, parameters, commandType: commandType);
             }
             catch (Exception ex)
             {
@@ -245,13 +245,18 @@ namespace SELVOTEC.Data
             {
                 var connection = new Microsoft.Data.SqlClient.SqlConnection(_connectionString);
 
-                // ✅ Set the session context for the user ID (like CreateNewConnection)
+                // ✅ Set the session context for the user ID (like CreateNewConnection) whenever the
+                // caller opens the connection, so it holds on the connection the caller's queries use
                 if (_httpContextAccessor.HttpContext?.User != null)
                 {
                     var userIdClaim = _httpContextAccessor.HttpContext.User.FindFirst(ClaimTypes.NameIdentifier);
                     if (userIdClaim != null && int.TryParse(userIdClaim.Value, out int userId))
                     {
-                        connection.Execute("EXEC sp_set_session_context @key, @value", new { key = "user_id", value = userId });
+                        connection.StateChange += (_, change) =>
+                        {
+                            if (change.CurrentState == ConnectionState.Open)
+                                connection.Execute("EXEC sp_set_session_context @key, @value", new { key = "user_id", value = userId });
+                        };
                     }
                 }
 

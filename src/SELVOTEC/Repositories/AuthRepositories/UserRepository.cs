@@ -46,8 +46,8 @@ namespace SELVOTEC.Repositories.AuthRepositories
 
 
         /// <summary>
-        /// No row makes QuerySingleAsync throw, so a missing user surfaces as
-        /// InvalidOperationException rather than the null branch below.
+        /// DBContextDapper.QuerySingleAsync gives null when there is no row, so a missing user takes
+        /// the null branch below; a database error surfaces as InvalidOperationException.
         /// </summary>
         public async Task<User> GetUserByEmailAsync(string email_id)
         {
@@ -59,7 +59,6 @@ namespace SELVOTEC.Repositories.AuthRepositories
                     $"exec SP_GetUserByEmail @EmailId",
                     new { EmailId = email_id }, commandType: CommandType.Text);
 
-                // Reached only if the mapped row itself is null.
                 if (result == null)
                 {
                     _logger.LogWarning("User not found for email: {Email}", email_id);

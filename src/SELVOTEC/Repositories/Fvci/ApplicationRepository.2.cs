@@ -26,7 +26,8 @@ namespace SELVOTEC.Repositories.Fvci
                         UserId = userId
                     }
                     )).ToList();
-                    if (applications.Any())
+                    // Saving the user's own existing application again is an update, not another one.
+                    if (applications.Any(existing => existing.ApplicationId != application?.ApplicationId))
                     {
                         throw new InvalidOperationException("Already Form Exist you can't create another");
                     }

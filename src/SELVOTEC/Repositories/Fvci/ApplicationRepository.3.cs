@@ -24,6 +24,10 @@ namespace SELVOTEC.Repositories.Fvci
                     BaseRepo baseRepo = new BaseRepo(_dbContext);
                     appInfo.UserId = userId;
                     appInfo = await baseRepo.GetAsync<Models.Application.Application>($"SELECT * FROM [Fvci].[UserApplication] WHERE UserId = {userId} and ApplicationId = '{safeApplicationId}';");
+                    if (appInfo == null)
+                    {
+                        return null;
+                    }
                     var personalDetail = await baseRepo.SelectAsync<PersonalDetail>($"SELECT * FROM [Fvci].[PersonalDetail] WHERE UserId = {userId} and ApplicationId = '{safeApplicationId}';");
                     if (!User.IsNullOrEmpty(personalDetail))
                     {
@@ -117,7 +121,9 @@ namespace SELVOTEC.Repositories.Fvci
             }
             catch (Exception ex)
             {
-                response.Message = ex.Message;
+                // A failure is not a missing application: it goes to the caller, which answers 500.
+                _logger.LogError(ex, "Error fetching application {ApplicationId} for user {UserId}", applicationId, userId);
+                throw;
             }
             return null;
         }

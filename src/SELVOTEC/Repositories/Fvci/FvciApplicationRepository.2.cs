@@ -66,9 +66,8 @@ namespace SELVOTEC.Repositories.Fvci
                 var beneficialOwnersListTask = GetBeneficialOwnershipByControlDetailsListAsync(applicationId);
 
                 // Waiting for the whole batch before reading any result means the first query that
-                // faults throws here and the rest are not read. The outer catch then turns that
-                // failure into a null return, so callers cannot tell a failed load from a missing
-                // application.
+                // faults throws here and the rest are not read. The outer catch logs that failure
+                // and passes it on, so callers can tell a failed load from a missing application.
                 await Task.WhenAll(kycTask, kycLeiTask, addressTask, telephoneTask, faxDetailsTask, contactTask, beneficialOwnerTask,
                     ownershipTask, incomeDetailsTask, registrationDetailsTask, kycDocumentDetailsTask, beneficialOwnershipTask,
                     beneficialOwnersListTask);
@@ -136,10 +135,9 @@ namespace SELVOTEC.Repositories.Fvci
             }
             catch (Exception ex)
             {
-                // The exception is logged with the application id only, and null is returned
-                // instead of rethrowing.
+                // The exception is logged with the application id only, then rethrown.
                 _logger.LogError(ex, "Error fetching FvciApplication for ApplicationId: {ApplicationId}", applicationId);
-                return null;
+                throw;
             }
         }
 
@@ -158,9 +156,8 @@ namespace SELVOTEC.Repositories.Fvci
         {
             var sql = @"exec sp_GetDeclarationUndertakingDetails @ApplicationId";
             var parameters = new { ApplicationId = applicationId };
-            // QuerySingleAsync throws when the procedure returns no rows or more than one row.
-            // That exception fails the whole application load, so an application with no
-            // declaration row comes back as null.
+            // DBContextDapper.QuerySingleAsync gives null when the procedure returns no row, so an
+            // application with no declaration row loads with this section null.
             var details = await _dbContext.QuerySingleAsync<FvciDeclarationUndertakingDetails>(sql, parameters);
             return details;
         }
@@ -195,8 +192,7 @@ namespace SELVOTEC.Repositories.Fvci
             var sql = @"exec selvotec.sp_GetBeneficialOwnershipByControlDetails @ApplicationId";
             var parameters = new { ApplicationId = applicationId };
             // Unlike the other procedures here, this one is called with a fixed schema prefix and
-            // not with _schemaName. It also uses QuerySingleAsync, so anything other than exactly
-            // one row fails the load.
+            // not with _schemaName. No row leaves the section null.
             var details = await _dbContext.QuerySingleAsync<FvciBenificialOwnershipByControl>(sql, parameters);
             return details;
         }
@@ -213,8 +209,8 @@ namespace SELVOTEC.Repositories.Fvci
         {
             var sql = @"exec sp_GetKraPermission @ApplicationId";
             var parameters = new { ApplicationId = applicationId };
-            // This read and the other QuerySingleAsync reads need exactly one row. With none or
-            // with duplicates they throw, and the whole load returns null.
+            // This read and the other QuerySingleAsync reads give null with no row, and throw with
+            // duplicates, which fails the whole load.
             var details = await _dbContext.QuerySingleAsync<FvciKraPermission>(sql, parameters);
             return details;
         }

@@ -104,7 +104,7 @@ namespace SELVOTEC.Repositories.Fvci
 
 
             // Both ids go to the procedure, so the row is looked up for that user as well as the
-            // application. A non-matching pair makes QuerySingleAsync throw.
+            // application. A non-matching pair gives null.
             return await _dbContext.QuerySingleAsync<FvciApplication>(sql, new { ApplicationId = applicationId, UserId = userId });
         }
 

@@ -158,8 +158,7 @@ namespace SELVOTEC.Repositories.UserRegistrationRepositories
         {
             try
             {
-                // QuerySingleAsync throws when the procedure returns no rows or more than one, so
-                // a missing user comes back as null through the catch.
+                // QuerySingleAsync gives null when the procedure returns no row.
                 var result = await _dbContext.QuerySingleAsync<UserRegistration?>(
                     $"exec SP_GetUserRegistrationByEmail @EmailId",
                     new { EmailId = email_id }, commandType: CommandType.Text);
