@@ -12,10 +12,14 @@ public class PdfController : ControllerBase
     private readonly ILogger<PdfController> _logger;
     private readonly ISessionRepository _sessionRepository;
     private readonly IATSMasterRepository _atsmasterRepository;
+    private readonly IRoleRepository _roleRepository;
+    private readonly IFvciApplicationRepository _fvciApplicationRepository;
 
 
-    public PdfController(IPdfGeneratorService pdfGeneratorService, ILogger<PdfController> logger, IApplicationRepository applicationRepository, ISessionRepository sessionRepository, IATSMasterRepository atsmasterRepository)
+    public PdfController(IPdfGeneratorService pdfGeneratorService, ILogger<PdfController> logger, IApplicationRepository applicationRepository, ISessionRepository sessionRepository, IATSMasterRepository atsmasterRepository, IRoleRepository roleRepository, IFvciApplicationRepository fvciApplicationRepository)
     {
+        _roleRepository = roleRepository;
+        _fvciApplicationRepository = fvciApplicationRepository;
         _pdfGeneratorService = pdfGeneratorService;
         _logger = logger;
         _applicationRepository = applicationRepository;
@@ -103,6 +107,16 @@ public class PdfController : ControllerBase
         try
         {
             _logger.LogInformation("----------------Received application Id: {@applicationId}", applicationId);
+            var sessionResult = await SessionService.ValidateSessionAsync(HttpContext, _sessionRepository, _logger);
+            if (sessionResult is UnauthorizedObjectResult unauthorized)
+                return unauthorized;
+            if (sessionResult is not OkObjectResult okResult || okResult.Value is not SessionValidationResult sessionValidationResult)
+                return Unauthorized(SELVOTEC.Helpers.ResponseHelper.CreateResponse(System.Net.HttpStatusCode.Unauthorized, false, "Invalid session response."));
+            int userId = sessionValidationResult.UserId;
+
+            if (!await SessionService.IsApplicationListedForUserAsync(userId, applicationId, _roleRepository, _fvciApplicationRepository))
+                return NotFound("Application data not found.");
+
             var pdfData = await _atsmasterRepository.GetPdfDataByApplicationIdAsync(applicationId);
             var pdfBytes = _pdfGeneratorService.GenerateCertificatePdf(pdfData);
 

@@ -39,7 +39,9 @@ public class AdminTests(AppFixture app)
     [Fact]
     public async Task Etoken_returns_the_ats_rows_of_a_ddp_and_404_for_a_ddp_without_any()
     {
+        var applicant = app.Client(await app.NewApplicant("etoken"));
         var admin = app.Client(await app.Login("admin@portal.example", "Admin@123"));
+        var reviewer = app.Client(await app.Login("ddp1@portal.example", "Ddp@1234"));
 
         var rows = await AppFixture.Json(await admin.GetAsync("/api/admin/etoken?ddp_id=1"));
         var none = await admin.GetAsync("/api/admin/etoken?ddp_id=3");
@@ -47,6 +49,9 @@ public class AdminTests(AppFixture app)
         Assert.Equal(2, rows["data"]["ats_data"].AsArray().Count);
         Assert.Contains("Meera Shah", rows["data"].ToJsonString());
         Assert.Equal(HttpStatusCode.NotFound, none.StatusCode);
+        Assert.Equal(HttpStatusCode.OK, (await reviewer.GetAsync("/api/admin/etoken?ddp_id=1")).StatusCode);
+        Assert.Equal(HttpStatusCode.Forbidden, (await reviewer.GetAsync("/api/admin/etoken?ddp_id=2")).StatusCode);
+        Assert.Equal(HttpStatusCode.Forbidden, (await applicant.GetAsync("/api/admin/etoken?ddp_id=1")).StatusCode);
     }
 
     [Fact]
@@ -54,6 +59,7 @@ public class AdminTests(AppFixture app)
     {
         string marker = AppFixture.UniqueEmail("log");
         await app.Client().PostAsJsonAsync("/api/auth/send-otp", new { email_id = marker });
+        string token = await app.Login("admin@portal.example", "Admin@123");
 
         var dashboard = await AppFixture.Json(await app.Client().GetAsync("/api/dashboard/GetDashboardData"));
 
@@ -62,5 +68,9 @@ public class AdminTests(AppFixture app)
         Assert.Equal(404, await app.Sql<int>(
             "SELECT status_code FROM dbo.api_log WHERE request_path = '/api/auth/send-otp' AND request_body LIKE @body",
             new { body = "%" + marker + "%" }));
+        Assert.Equal(0, await app.Sql<int>("SELECT COUNT(*) FROM dbo.api_log WHERE request_body LIKE '%Admin@123%' OR response_body LIKE @token",
+            new { token = "%" + token + "%" }));
+        Assert.Contains("\"password\":\"***\"", await app.Sql<string>(
+            "SELECT request_body FROM dbo.api_log WHERE request_path = '/api/auth/login' ORDER BY log_id DESC"));
     }
 }

@@ -41,6 +41,8 @@ public class AuthTests(AppFixture app)
         Assert.Equal(HttpStatusCode.BadRequest, wrong.StatusCode);
         Assert.Equal(HttpStatusCode.OK, right.StatusCode);
         Assert.Equal(HttpStatusCode.OK, ddp.StatusCode);
+        var lifetime = new System.IdentityModel.Tokens.Jwt.JwtSecurityTokenHandler().ReadJwtToken(token).ValidTo - DateTime.UtcNow;
+        Assert.InRange(lifetime, TimeSpan.FromMinutes(25), TimeSpan.FromMinutes(30));
         Assert.Equal(2, await app.Sql<int>("SELECT ddp_id FROM dbo.user_registration WHERE email_id = @email AND is_verified = 1", new { email }));
     }
 
@@ -115,14 +117,7 @@ public class AuthTests(AppFixture app)
         await client.PostAsJsonAsync("/api/auth/forgot-password/send-otp", new { email_id = email });
         string otp = await app.LastOtp(email, "password reset OTP");
         var verify = await client.PostAsJsonAsync("/api/auth/forgot-password/verify-otp", new { email_id = email, otp });
-        string mail = await app.LastMail(email, "Your new password");
-        string pdfBase64 = Regex.Match(mail, @"application/pdf[\s\S]*?\r\n\r\n([A-Za-z0-9+/=\r\n]+)").Groups[1].Value;
-        byte[] pdf = Convert.FromBase64String(pdfBase64.Replace("\r\n", ""));
-        Assert.ThrowsAny<Exception>(() => new iTextSharp.text.pdf.PdfReader(pdf));
-        // Open code: first 4 letters of "Blue Fund" without spaces + first 2 of "Anna" and "Smith".
-        var reader = new iTextSharp.text.pdf.PdfReader(pdf, Encoding.ASCII.GetBytes("blueansm"));
-        string page = Encoding.Latin1.GetString(reader.GetPageContent(1));
-        string newPassword = Regex.Match(page, @"Your new password is: (.+?)\) ?Tj").Groups[1].Value;
+        string newPassword = await MailedPassword(email);
 
         string temporary = await app.Login(email, newPassword);
         var set = await app.Client(temporary).PostAsJsonAsync("/api/auth/forgot-password/set-new-password", new { NewPassword = "Chosen@2025" });
@@ -130,6 +125,34 @@ public class AuthTests(AppFixture app)
         Assert.Equal(HttpStatusCode.OK, verify.StatusCode);
         Assert.Equal(HttpStatusCode.OK, set.StatusCode);
         Assert.False(string.IsNullOrEmpty(await app.Login(email, "Chosen@2025")));
+    }
+
+    [Fact]
+    public async Task Forgot_password_of_a_registration_not_yet_verified_mails_the_new_password()
+    {
+        string email = AppFixture.UniqueEmail("pending");
+        var client = app.Client();
+        await client.PostAsJsonAsync("/api/auth/register", AppFixture.NewRegistration(email, "Fund@2024!"));
+
+        await client.PostAsJsonAsync("/api/auth/forgot-password/send-otp", new { email_id = email });
+        string otp = await app.LastOtp(email, "password reset OTP");
+        var verify = await client.PostAsJsonAsync("/api/auth/forgot-password/verify-otp", new { email_id = email, otp });
+
+        Assert.Equal(HttpStatusCode.OK, verify.StatusCode);
+        Assert.Matches(@"^\S{12}$", await MailedPassword(email));
+    }
+
+    /// <summary>The new password in the mailed PDF, which opens only with the code made from the names.</summary>
+    private async Task<string> MailedPassword(string email)
+    {
+        string mail = await app.LastMail(email, "Your new password");
+        string pdfBase64 = Regex.Match(mail, @"application/pdf[\s\S]*?\r\n\r\n([A-Za-z0-9+/=\r\n]+)").Groups[1].Value;
+        byte[] pdf = Convert.FromBase64String(pdfBase64.Replace("\r\n", ""));
+        Assert.ThrowsAny<Exception>(() => new iTextSharp.text.pdf.PdfReader(pdf));
+        // Open code: first 4 letters of "Blue Fund" without spaces + first 2 of "Anna" and "Smith".
+        var reader = new iTextSharp.text.pdf.PdfReader(pdf, Encoding.ASCII.GetBytes("blueansm"));
+        string page = Encoding.Latin1.GetString(reader.GetPageContent(1));
+        return Regex.Match(page, @"Your new password is: (.+?)\) ?Tj").Groups[1].Value;
     }
 
     [Fact]
@@ -141,10 +164,13 @@ public class AuthTests(AppFixture app)
         byte[] plain = Encoding.UTF8.GetBytes("token-serial-42");
         string encrypted = Convert.ToBase64String(aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length));
 
-        var good = await AppFixture.Json(await app.Client().PostAsJsonAsync("/api/auth/decrypt-token", new { encryptedToken = encrypted }));
-        var bad = await app.Client().PostAsJsonAsync("/api/auth/decrypt-token", new { encryptedToken = "not base64!" });
+        var signedIn = app.Client(await app.Login("ddp1@portal.example", "Ddp@1234"));
+        var good = await AppFixture.Json(await signedIn.PostAsJsonAsync("/api/auth/decrypt-token", new { encryptedToken = encrypted }));
+        var bad = await signedIn.PostAsJsonAsync("/api/auth/decrypt-token", new { encryptedToken = "not base64!" });
+        var anonymous = await app.Client().PostAsJsonAsync("/api/auth/decrypt-token", new { encryptedToken = encrypted });
 
         Assert.Equal("token-serial-42", (string)good["data"]);
+        Assert.Equal(HttpStatusCode.Unauthorized, anonymous.StatusCode);
         Assert.Equal(HttpStatusCode.BadRequest, bad.StatusCode);
     }
 }

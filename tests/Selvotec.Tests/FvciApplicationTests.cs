@@ -110,6 +110,8 @@ public class FvciApplicationTests(AppFixture app)
 
         var download = await client.GetAsync(Api + "DownloadFileAsync?filePath=" + Uri.EscapeDataString(path));
         Assert.Equal(HttpStatusCode.OK, download.StatusCode);
+        var stranger = app.Client(await app.NewApplicant());
+        Assert.Equal(HttpStatusCode.NotFound, (await stranger.GetAsync(Api + "DownloadFileAsync?filePath=" + Uri.EscapeDataString(path))).StatusCode);
         Assert.StartsWith("%PDF", System.Text.Encoding.ASCII.GetString(await download.Content.ReadAsByteArrayAsync(), 0, 4));
 
         var delete = await client.PostAsJsonAsync(Api + "DeleteFileAsync", new { ApplicationId = id, FilePath = path });
@@ -129,14 +131,17 @@ public class FvciApplicationTests(AppFixture app)
     }
 
     [Fact]
-    public async Task A_user_cannot_upload_to_another_users_application()
+    public async Task A_user_cannot_upload_to_or_submit_another_users_application()
     {
         string id = await SaveDraft(app.Client(await app.NewApplicant()), "Owner Fund");
         var stranger = app.Client(await app.NewApplicant());
 
         var response = await stranger.PostAsync(Api + "UploadFileAsync", Upload(id, "poa.pdf", "application/pdf"));
+        var submit = await stranger.GetAsync(Api + "SubmitApplicationAsync?applicationId=" + id);
 
         Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+        Assert.Equal(HttpStatusCode.Unauthorized, submit.StatusCode);
+        Assert.Equal(0, await app.Sql<int>("SELECT COUNT(*) FROM selvotec.temp_fvci_application WHERE application_id = @id", new { id }));
     }
 
     [Fact]
@@ -180,10 +185,12 @@ public class FvciApplicationTests(AppFixture app)
     [Fact]
     public async Task Picked_ATS_signers_and_a_recorded_certificate_give_the_registration_number_on_the_certificate()
     {
-        var (_, id) = await Submitted("Certified Fund");
+        var (owner, id) = await Submitted("Certified Fund");
         var ddp = await Ddp();
         int appId = int.Parse(id);
 
+        var ownPick = await owner.PostAsJsonAsync(Api + "ATSSelectedUser", new { ApplicationId = appId, AtsUserList = new[] { new { asm_id = 3 } }, SignReqd = 1 });
+        Assert.Equal(HttpStatusCode.Forbidden, ownPick.StatusCode);
         var pick = await ddp.PostAsJsonAsync(Api + "ATSSelectedUser", new { ApplicationId = appId, AtsUserList = new[] { new { asm_id = 1 }, new { asm_id = 2 } }, SignReqd = 1 });
         Assert.True((bool)(await AppFixture.Json(pick))["data"]);
         var record = await ddp.PostAsJsonAsync(Api + "ATSUpdateCertificate", new
@@ -200,5 +207,10 @@ public class FvciApplicationTests(AppFixture app)
         Assert.Contains(regNo, text);
         Assert.Contains("Certified Fund", text);
         Assert.Contains("CN=Ravi Kumar", text);
+        Assert.Contains("Regulations, 2000.", text);
+        Assert.DoesNotContain("ortfolio", text);
+        Assert.Equal(HttpStatusCode.Unauthorized, (await app.Client().PostAsync("/api/pdf/GenerateCertificatePdf?applicationId=" + id, null)).StatusCode);
+        var stranger = app.Client(await app.NewApplicant());
+        Assert.Equal(HttpStatusCode.NotFound, (await stranger.PostAsync("/api/pdf/GenerateCertificatePdf?applicationId=" + id, null)).StatusCode);
     }
 }

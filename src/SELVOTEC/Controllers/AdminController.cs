@@ -146,6 +146,7 @@ namespace SELVOTEC.Controllers
             }
         }
 
+        [Authorize(Policy = "Permission:approve_applications_maker,reject_applications_maker,approve_applications_checker,reject_applications_checker")]
         [HttpGet("etoken")]
         public async Task<IActionResult> GetETokenData([FromQuery] int ddp_id)
         {
@@ -168,6 +169,11 @@ namespace SELVOTEC.Controllers
                 if (userProfileDto == null)
                 {
                     return NotFound(ResponseHelper.CreateResponse(HttpStatusCode.NotFound, false, "User not found."));
+                }
+                // An admin reads any DDP's signatories; a DDP user only those of their own DDP.
+                if (userProfileDto.role_id != 1 && userProfileDto.dp_id != ddp_id)
+                {
+                    return StatusCode(StatusCodes.Status403Forbidden, ResponseHelper.CreateResponse(HttpStatusCode.Forbidden, false, "No access to this DDP's eToken data."));
                 }
 
                 var atsData = await _atsMasterRepository.GetATSDataByDDPCodeAsync(ddp_id);

@@ -34,6 +34,7 @@ namespace SELVOTEC.Controllers
         private readonly IUserRepository _userRepository;
         private readonly IOtpRepository _otpRepository;
         private readonly IAuthService _authService;
+        private readonly IConfiguration _configuration;
         private readonly ILogger<AuthController> _logger;
 
         public AuthController(
@@ -43,8 +44,10 @@ namespace SELVOTEC.Controllers
             IOtpRepository otpRepository,
             IAuthService authService,
             IUserRepository userRepository,
+            IConfiguration configuration,
             ILogger<AuthController> logger)
         {
+            _configuration = configuration;
             _emailHelper = emailHelper;
             _sessionRepository = sessionRepository;
             _userRegistrationRepository = userRegistrationRepository;
@@ -85,7 +88,7 @@ namespace SELVOTEC.Controllers
                 return StatusCode(500, ResponseHelper.CreateResponse(
                     HttpStatusCode.InternalServerError,
                     false,
-                    "An unexpected error occurred: " + ex.Message));
+                    "An unexpected error occurred."));
             }
         }
 
@@ -132,6 +135,7 @@ namespace SELVOTEC.Controllers
                 if (!emailSent)
                 {
                     _logger.LogWarning("Failed to send OTP email to: {Email}", email);
+                    return BadRequest(ResponseHelper.CreateResponse(HttpStatusCode.BadRequest, false, "Failed to send OTP email."));
                 }
 
                 _logger.LogInformation("OTP successfully sent to: {Email}", email);
@@ -156,12 +160,13 @@ namespace SELVOTEC.Controllers
             }
         }
 
+        [Authorize]
         [HttpPost("decrypt-token")]
         public IActionResult DecryptUsbToken([FromBody] DecryptRequestDto request)
         {
             try
             {
-                string? result = DecryptString("YOUR_32_CHARACTER_DECRYPTION_KEY", request.encryptedToken);
+                string? result = DecryptString(_configuration["DecryptToken:Key"], request.encryptedToken);
                 return Ok(new { success = true, data = result });
             }
             catch (Exception ex)
@@ -256,7 +261,7 @@ namespace SELVOTEC.Controllers
             catch (Exception ex)
             {
                 _logger.LogError(ex, "Error verifying OTP for user: {Email}", request.email_id);
-                return StatusCode(500, ResponseHelper.CreateResponse(HttpStatusCode.InternalServerError, false, $"An unexpected error occurred: {ex.Message}"));
+                return StatusCode(500, ResponseHelper.CreateResponse(HttpStatusCode.InternalServerError, false, "An unexpected error occurred."));
             }
         }
 
@@ -315,8 +320,9 @@ namespace SELVOTEC.Controllers
             }
             catch (Exception ex)
             {
+                _logger.LogError(ex, "Error checking the active session for {Email}", loginRequest?.EmailID);
                 return StatusCode(StatusCodes.Status500InternalServerError,
-                    ResponseHelper.CreateResponse(HttpStatusCode.InternalServerError, false, "Internal Server Error", ex.Message));
+                    ResponseHelper.CreateResponse(HttpStatusCode.InternalServerError, false, "Internal Server Error"));
             }
         }
 

@@ -92,14 +92,14 @@ namespace SELVOTEC.Controllers
             }
             catch (Exception ex)
             {
-                // The exception text goes back to the client in the data field, and nothing is
-                // logged here.
+                // The exception is logged here; the client gets the common message alone.
+                _logger.LogError(ex, "Error reading the signed-in user's profile.");
                 return StatusCode(500,
                     new ResponseObject<string>(
                         status: 500,
                         success: false,
                         message: commonErrorMessage,
-                        data: ex.Message
+                        data: null
                     ));
             }
         }
@@ -169,12 +169,13 @@ namespace SELVOTEC.Controllers
             }
             catch (Exception ex)
             {
+                _logger.LogError(ex, "Error reading master data of type {Type}", type);
                 return StatusCode(500,
                     new ResponseObject<string>(
                         status: 500,
                         success: false,
                         message: commonErrorMessage,
-                        data: ex.Message
+                        data: null
                     ));
             }
         }

@@ -208,6 +208,10 @@ namespace SELVOTEC.Controllers
                     return Unauthorized(ResponseHelper.CreateResponse(System.Net.HttpStatusCode.Unauthorized, false, "Invalid session response."));
                 }
                 int userId = sessionData.UserId;
+                if (!await _fvcirepository.ApplicationExistsForUserAsync(userId, applicationId))
+                {
+                    return Unauthorized(ResponseHelper.CreateResponse(System.Net.HttpStatusCode.Unauthorized, false, "User is not authorized for the specified application."));
+                }
 
                 var result = await _fvcirepository.SubmitApplicationAsync(userId,applicationId);
                 return Ok(ResponseHelper.CreateResponse(System.Net.HttpStatusCode.OK, true, "Retrieved successfully",result));
@@ -312,7 +316,7 @@ namespace SELVOTEC.Controllers
 
 
                 Models.Application.Application app = await _applicationRepository.GetFvciApplicationByIdAsync(userId, request.applicationId);
-                _logger.LogInformation("check kyc status",app);
+                _logger.LogInformation("check kyc status {@Application}", app);
 
                 return Ok(ResponseHelper.CreateResponse(System.Net.HttpStatusCode.OK, true, "File Uploaded Successfully", Newtonsoft.Json.JsonConvert.SerializeObject(app.fvciKycDocument)));
             }
@@ -342,6 +346,10 @@ namespace SELVOTEC.Controllers
 
                 int userId = sessionData.UserId;
                 if (string.IsNullOrEmpty(filePath) || !IsPathUnderFolder(filePath, "doc") || !System.IO.File.Exists(filePath))
+                    return NotFound("File not found.");
+                // doc/<applicationId>/...: only an application in the caller's own list
+                string applicationId = Path.GetRelativePath(Path.GetFullPath("doc"), Path.GetFullPath(filePath)).Split(Path.DirectorySeparatorChar)[0];
+                if (!await SessionService.IsApplicationListedForUserAsync(userId, applicationId, _roleRepository, _fvcirepository))
                     return NotFound("File not found.");
 
                 var memory = new MemoryStream();
@@ -474,6 +482,7 @@ namespace SELVOTEC.Controllers
             }
         }
 
+        [Authorize(Policy = "Permission:approve_applications_maker,reject_applications_maker,approve_applications_checker,reject_applications_checker")]
         [HttpPost("ATSSelectedUser")]
         public async Task<IActionResult> AddATSSelectedUserData([FromBody] ApproveRejectRequest request)
         {
@@ -491,7 +500,10 @@ namespace SELVOTEC.Controllers
                     return Unauthorized(ResponseHelper.CreateResponse(System.Net.HttpStatusCode.Unauthorized, false, "Invalid session response."));
                 }
 
-
+                if (!await SessionService.IsApplicationListedForUserAsync(sessionData.UserId, request.ApplicationId.ToString(), _roleRepository, _fvcirepository))
+                {
+                    return Unauthorized(ResponseHelper.CreateResponse(System.Net.HttpStatusCode.Unauthorized, false, "User is not authorized for the specified application."));
+                }
 
                 var result = await _fvcirepository.ATSSelectedUser(request.ApplicationId, request.AtsUserList,request.SignReqd);
                 return Ok(ResponseHelper.CreateResponse(System.Net.HttpStatusCode.OK, true, "Submitted successfully", result));
@@ -503,6 +515,7 @@ namespace SELVOTEC.Controllers
                 return StatusCode(StatusCodes.Status500InternalServerError, ResponseHelper.CreateResponse(System.Net.HttpStatusCode.InternalServerError, false, "An error occurred while processing the request.", ex.Message));
             }
         }
+        [Authorize(Policy = "Permission:approve_applications_maker,reject_applications_maker,approve_applications_checker,reject_applications_checker")]
         [HttpPost("ATSUpdateCertificate")]
         public async Task<IActionResult> AddATSCertificateData([FromBody] CertificateUpdateRequest request)
         {
@@ -526,6 +539,10 @@ namespace SELVOTEC.Controllers
                 int userId = sessionData.UserId;
 
                 _logger.LogInformation($"ATS UserId: {userId}");
+                if (!await SessionService.IsApplicationListedForUserAsync(userId, request.application_id.ToString(), _roleRepository, _fvcirepository))
+                {
+                    return Unauthorized(ResponseHelper.CreateResponse(System.Net.HttpStatusCode.Unauthorized, false, "User is not authorized for the specified application."));
+                }
 
                 var result = await _fvcirepository.ATSUpdateCertificate(
                       request.application_id,

@@ -9,6 +9,7 @@ using System.IdentityModel.Tokens.Jwt;
 using System.IO;
 using System.Linq;
 using System.Security.Claims;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 
 namespace SELVOTEC.Data
@@ -17,6 +18,10 @@ namespace SELVOTEC.Data
     {
         private readonly RequestDelegate _next;
         private readonly string _connectionString;
+
+        // Passwords, one-time codes and issued tokens are masked before a body is logged.
+        private static readonly Regex SecretField = new(@"(""(?:\w*password|otp|\w*token)""\s*:\s*)""(?:[^""\\]|\\.)*""", RegexOptions.IgnoreCase);
+        private static readonly Regex Jwt = new(@"eyJ[\w-]*\.[\w-]*\.[\w-]*");
 
         public RequestLoggingMiddleware(RequestDelegate next, IConfiguration configuration, IOptions<DbSettings> dbSettings)
         {
@@ -112,8 +117,8 @@ namespace SELVOTEC.Data
                         command.Parameters.AddWithValue("@RequestPath", context.Request.Path.Value);
                         command.Parameters.AddWithValue("@HttpMethod", context.Request.Method);
                         command.Parameters.AddWithValue("@QueryString", context.Request.QueryString.Value ?? (object)DBNull.Value);
-                        command.Parameters.AddWithValue("@RequestBody", requestBody ?? (object)DBNull.Value);
-                        command.Parameters.AddWithValue("@ResponseBody", responseBody ?? (object)DBNull.Value);
+                        command.Parameters.AddWithValue("@RequestBody", MaskSecrets(requestBody) ?? (object)DBNull.Value);
+                        command.Parameters.AddWithValue("@ResponseBody", MaskSecrets(responseBody) ?? (object)DBNull.Value);
                         command.Parameters.AddWithValue("@StatusCode", context.Response.StatusCode);
                         command.Parameters.AddWithValue("@ResponseTime", responseTime);
 
@@ -126,5 +131,8 @@ namespace SELVOTEC.Data
                 Console.WriteLine("Error logging API request: " + ex.Message);
             }
         }
+
+        private static string MaskSecrets(string body) =>
+            body == null ? null : Jwt.Replace(SecretField.Replace(body, "$1\"***\""), "***");
     }
 }

@@ -224,6 +224,12 @@ namespace SELVOTEC.Services
                         HttpStatusCode.InternalServerError, false, "Failed to update password.", null);
                 }
                 var user = await _userRepository.GetUserByEmailAsync(email);
+                if (user == null && userRegistrationId != 0)
+                {
+                    // Not approved yet: the names for the PDF's open code come from the registration.
+                    var registration = await _userRegistrationRepository.GetUserByEmailAsync(email);
+                    user = registration == null ? null : new User { email_id = email, entity_nm = registration.entity_name, user_nm = registration.user_name };
+                }
                 if (user == null)
                 {
                     _logger.LogWarning("User details not found for email: {Email}", email);

@@ -142,13 +142,11 @@ namespace SELVOTEC.Services
                 var secretKey = Encoding.UTF8.GetBytes(_jwtSettings.Secret);
                 var issuer = _jwtSettings.Issuer;
                 var audience = _jwtSettings.Audience;
-                int offsetMinutes = 30;  // adding this as token generated in azure cloud as doesnt work under utc
+                int offsetMinutes = 30;  // the registration token lives 30 minutes
 
 
                 //no sessions stored for onboarding flow so not including jti 
-                var expiresAt = TimeZoneInfo.ConvertTimeFromUtc(
-                    DateTime.UtcNow.AddMinutes(offsetMinutes), TimeZoneInfo.FindSystemTimeZoneById("India Standard Time")
-                    );
+                var expiresAt = DateTime.UtcNow.AddMinutes(offsetMinutes);
 
 
 

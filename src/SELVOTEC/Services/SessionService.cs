@@ -97,5 +97,17 @@ public static class SessionService
           Email = email
       });
     }
+
+    /// <summary>
+    /// True when the application is in the user's own list for their role (sp_getapplications): an
+    /// applicant's own drafts, the submitted applications of a DDP user's DDP, or all of them.
+    /// </summary>
+    public static async Task<bool> IsApplicationListedForUserAsync(int userId, string applicationId,
+        IRoleRepository roleRepository, IFvciApplicationRepository fvciApplicationRepository)
+    {
+        var userRole = await roleRepository.GetUserRoleAsync(userId);
+        var applications = userRole?.role_code == null ? null : await fvciApplicationRepository.GetApplicationListAsync(userId, userRole.role_code);
+        return applications?.Any(application => application.ApplicationId == applicationId) == true;
+    }
 }
 }
