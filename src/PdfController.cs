@@ -36,8 +36,7 @@ public class PdfController : ControllerBase
             var sessionResult = await SessionService.ValidateSessionAsync(HttpContext, _sessionRepository, _logger);
             if (sessionResult is UnauthorizedObjectResult unauthorized)
                 return unauthorized;
-            if (sessionResult is OkObjectResult okResult && okResult.Value is SessionValidationResult sessionValidationResult);
-            else
+            if (sessionResult is not OkObjectResult okResult || okResult.Value is not SessionValidationResult sessionValidationResult)
                 return Unauthorized(SELVOTEC.Helpers.ResponseHelper.CreateResponse(System.Net.HttpStatusCode.Unauthorized, false, "Invalid session response."));
             int userId = sessionValidationResult.UserId;
 
@@ -71,8 +70,7 @@ public class PdfController : ControllerBase
             var sessionResult = await SessionService.ValidateSessionAsync(HttpContext, _sessionRepository, _logger);
             if (sessionResult is UnauthorizedObjectResult unauthorized)
                 return unauthorized;
-            if (sessionResult is OkObjectResult okResult && okResult.Value is SessionValidationResult sessionValidationResult);
-            else
+            if (sessionResult is not OkObjectResult okResult || okResult.Value is not SessionValidationResult sessionValidationResult)
                 return Unauthorized(SELVOTEC.Helpers.ResponseHelper.CreateResponse(System.Net.HttpStatusCode.Unauthorized, false, "Invalid session response."));
             int userId = sessionValidationResult.UserId;
 
@@ -102,7 +100,7 @@ public class PdfController : ControllerBase
 
 
     [HttpPost("GenerateCertificatePdf")]
-    public async Task<IActionResult> GenGenerateCertificatePdferate(string applicationId)
+    public async Task<IActionResult> GenerateCertificatePdf(string applicationId)
     {
         try
         {

@@ -94,7 +94,7 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         // vertical position is read again here, just before drawing. Otherwise the box would land
         // at the position taken before all the paragraphs above, which is on top of earlier text.
         topY = writer.GetVerticalPosition(true) - 30f; // Start below the page header
-        DrawRectangles(canvas, rectangleLeft, topY, rectangleWidth, rectangleHeight);
+        DrawRectangle(canvas, rectangleLeft, topY, rectangleWidth, rectangleHeight);
         // Puts the label's baseline near the middle of the box. With a height of 25 the baseline
         // sits at topY + 12.5 - 5 = topY + 7.5.
         ColumnText.ShowTextAligned(canvas, Element.ALIGN_LEFT, new Phrase("Name of entity", arialBoldFont), rectangleLeft + 20, topY + (rectangleHeight / 2) - 5, 0);

@@ -14,7 +14,7 @@ public partial class PdfGeneratorService : IPdfGeneratorService
     private static object countrymaster = null, typeofentity = null, identitymaster = null, addressmaster = null;
 
 
-    private static void AddHFooterParagraph(Document document, string text, Font font, float indententation)
+    private static void AddFooterParagraph(Document document, string text, Font font, float indentation)
     {
         Paragraph paragraph = new Paragraph(text, font);
         paragraph.Alignment = Element.ALIGN_RIGHT;
@@ -70,7 +70,6 @@ public partial class PdfGeneratorService : IPdfGeneratorService
     /// </summary>
     private void AddDetailsToTemplate(PdfContentByte canvas, string? investorName, string? registrationNumber, string? investorAddress, string? date, string? place, string? signName, string? signDate, string? signReason)
     {
-        BaseFont font = BaseFont.CreateFont(BaseFont.HELVETICA, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED);
         BaseColor color = new BaseColor(128, 0, 0);
 
         // An x of 300 centres the text on an A4 page, which is about 595 points wide.
@@ -80,29 +79,29 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         AddText(canvas, "CERTIFICATE OF REGISTRATION AS", BaseFont.CreateFont(BaseFont.TIMES_BOLD, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 20, color, Element.ALIGN_CENTER, 300, 640);
         AddText(canvas, "FOREIGN VENTURE CAPITAL INVESTOR\n\n", BaseFont.CreateFont(BaseFont.TIMES_BOLD, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 20, color, Element.ALIGN_CENTER, 300, 620);
         // The bullets sit at x 45, and the text they mark starts at 55.
-        AddText(canvas, "•", unicodeBaseFont, 12, BaseColor.Black, 0, 45, 580);
-        AddText(canvas, "In exercise of the powers conferred by sub-section (1A) of section 12 of the Securities and Exchange", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 55, 580);
-        AddText(canvas, "Board of India Act, 1992 (the Act), (15 of 1992) read with the regulations made thereunder, the Board", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 55, 565);
-        AddText(canvas, "hereby grants a certificate of registration to ", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 55, 550);
+        AddText(canvas, "•", unicodeBaseFont, 12, BaseColor.Black, Element.ALIGN_LEFT, 45, 580);
+        AddText(canvas, "In exercise of the powers conferred by sub-section (1A) of section 12 of the Securities and Exchange", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, Element.ALIGN_LEFT, 55, 580);
+        AddText(canvas, "Board of India Act, 1992 (the Act), (15 of 1992) read with the regulations made thereunder, the Board", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, Element.ALIGN_LEFT, 55, 565);
+        AddText(canvas, "hereby grants a certificate of registration to ", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, Element.ALIGN_LEFT, 55, 550);
         // Starts at a fixed x of 270 so it follows the phrase that begins at 55. The position is
         // not measured from the text width.
-        AddText(canvas, "\"" + investorName + "\"", BaseFont.CreateFont(BaseFont.TIMES_BOLD, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 270, 550);
-        AddText(canvas, "as a Foreign Venture Capital Investor subject to the conditiond specified in the Act and in the regulations", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 55, 535);
-        AddText(canvas, "made thereunder.", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 55, 520);
-        AddText(canvas, "•", unicodeBaseFont, 12, BaseColor.Black, 0, 45, 480);
-        AddText(canvas, "The Registration Number of the foreign venture capital investor is ", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 55, 480);
-        AddText(canvas, registrationNumber, BaseFont.CreateFont(BaseFont.TIMES_BOLD, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, color, 0, 380, 480);
-        AddText(canvas, "•", unicodeBaseFont, 12, BaseColor.Black, 0, 45, 440);
-        AddText(canvas, "The address of the foreign venture capital investor is", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 55, 440);
-        AddText(canvas, investorAddress, BaseFont.CreateFont(BaseFont.TIMES_BOLD, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, color, 0, 55, 425);
-        AddText(canvas, "This certificate shall be valid till it is suspended, cancelled or surrendered in accordance with the", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 55, 365);
-        AddText(canvas, "Securities and Exchange Board of India (Foreign Venture Capital Investors) Regulations, 2000.", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 55, 350);
-        AddText(canvas, "By Order", BaseFont.CreateFont(BaseFont.TIMES_BOLD, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 380, 310);
-        AddText(canvas, "Digitally signed by", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 0, 380, 295);
+        AddText(canvas, "\"" + investorName + "\"", BaseFont.CreateFont(BaseFont.TIMES_BOLD, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, Element.ALIGN_LEFT, 270, 550);
+        AddText(canvas, "as a Foreign Venture Capital Investor subject to the conditiond specified in the Act and in the regulations", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, Element.ALIGN_LEFT, 55, 535);
+        AddText(canvas, "made thereunder.", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, Element.ALIGN_LEFT, 55, 520);
+        AddText(canvas, "•", unicodeBaseFont, 12, BaseColor.Black, Element.ALIGN_LEFT, 45, 480);
+        AddText(canvas, "The Registration Number of the foreign venture capital investor is ", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, Element.ALIGN_LEFT, 55, 480);
+        AddText(canvas, registrationNumber, BaseFont.CreateFont(BaseFont.TIMES_BOLD, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, color, Element.ALIGN_LEFT, 380, 480);
+        AddText(canvas, "•", unicodeBaseFont, 12, BaseColor.Black, Element.ALIGN_LEFT, 45, 440);
+        AddText(canvas, "The address of the foreign venture capital investor is", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, Element.ALIGN_LEFT, 55, 440);
+        AddText(canvas, investorAddress, BaseFont.CreateFont(BaseFont.TIMES_BOLD, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, color, Element.ALIGN_LEFT, 55, 425);
+        AddText(canvas, "This certificate shall be valid till it is suspended, cancelled or surrendered in accordance with the", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, Element.ALIGN_LEFT, 55, 365);
+        AddText(canvas, "Securities and Exchange Board of India (Foreign Venture Capital Investors) Regulations, 2000.", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, Element.ALIGN_LEFT, 55, 350);
+        AddText(canvas, "By Order", BaseFont.CreateFont(BaseFont.TIMES_BOLD, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, Element.ALIGN_LEFT, 380, 310);
+        AddText(canvas, "Digitally signed by", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, Element.ALIGN_LEFT, 380, 295);
         AddSignatureBlockToTemplate(canvas, date, place, signName, signDate, signReason);
-        AddText(canvas, "Issued on behalf of Securities and Exchange Board of India", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 1, 300, 125);
-        AddText(canvas, "The registration certificate is granted by the Designated Depository Participant on behalf of SEBI.", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 1, 300, 90);
-        AddText(canvas, "The FVCI certificate details can be verified at https://www.sebi.gov.in Or https://www.depository.example", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, 1, 300, 75);
+        AddText(canvas, "Issued on behalf of Securities and Exchange Board of India", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, Element.ALIGN_CENTER, 300, 125);
+        AddText(canvas, "The registration certificate is granted by the Designated Depository Participant on behalf of SEBI.", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, Element.ALIGN_CENTER, 300, 90);
+        AddText(canvas, "The FVCI certificate details can be verified at https://www.sebi.gov.in Or https://www.depository.example", BaseFont.CreateFont(BaseFont.TIMES_ROMAN, BaseFont.WINANSI, BaseFont.NOT_EMBEDDED), 12, BaseColor.Black, Element.ALIGN_CENTER, 300, 75);
     }
 
     /// <summary>
@@ -115,7 +114,7 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         canvas.BeginText();
         canvas.SetColorFill(color);
         canvas.SetFontAndSize(font, fontSize);
-        // For centred text (alignment 1), x is the midpoint of the line. Otherwise x is the left
+        // For centred text (ALIGN_CENTER), x is the midpoint of the line. Otherwise x is the left
         // edge. Rotation is always 0.
         canvas.ShowTextAligned(alignment, text, x, y, 0);
         canvas.EndText();
@@ -154,7 +153,7 @@ public partial class PdfGeneratorService : IPdfGeneratorService
     /// <summary>
     /// Method to create certificate pdf and save 
     /// </summary>
-    private string GenerateAndSaveCertificatePdf(string applicationId, byte[] pdfBytes)
+    private string SaveCertificatePdf(string applicationId, byte[] pdfBytes)
     {
         // The path starts with "/", so it is rooted at the filesystem root rather than the
         // application folder.

@@ -15,7 +15,7 @@ public partial class PdfGeneratorService : IPdfGeneratorService
     /// Builds an 8-column table. Each row's cell spans must add up to 8, or later cells shift into
     /// the wrong columns.
     /// </summary>
-    static void AddContactDetailstable(iTextSharp.text.Document document, Application data)
+    static void AddContactDetailsTable(iTextSharp.text.Document document, Application data)
     {
         var contactData = data.ekycForm.contactDetails;
         // Column count: Sr.No and Particulars take 1 each, and each address takes 3 (country,
@@ -38,36 +38,36 @@ public partial class PdfGeneratorService : IPdfGeneratorService
 
         // One variable is reused for the four number blocks. Each block fills three cells, in the
         // order country, area code, number.
-        ContactInfo fvciTelephoneNumberDetails = contactData.registered;
+        ContactInfo contactNumber = contactData.registered;
         AddTableCellForSmallSize(table, "1.", false, 1, 1, 30);
         AddTableCellForSmallSize(table, "Telephone Number", false, 1, 1, 30);
         // The country code column shows the country name, matched by short code. It is empty when
         // the country list is not loaded, the code is missing or nothing matches. If several
         // entries match, the first one wins.
-        string countrymastercountryName = countrymaster == null ? string.Empty : ((IEnumerable<dynamic>)countrymaster).FirstOrDefault(i => (string)i.country_code == fvciTelephoneNumberDetails.CountryCode?.short_code)?.country_name ?? string.Empty;
-        AddTableCellForSmallSize(table, countrymastercountryName, false, 1, 1, 30);
-        AddTableCellForSmallSize(table, fvciTelephoneNumberDetails.AreaCode ?? string.Empty, false, 1, 1, 30);
-        AddTableCellForSmallSize(table, fvciTelephoneNumberDetails.Number ?? string.Empty, false, 1, 1, 30);
+        string countryName = countrymaster == null ? string.Empty : ((IEnumerable<dynamic>)countrymaster).FirstOrDefault(i => (string)i.country_code == contactNumber.CountryCode?.short_code)?.country_name ?? string.Empty;
+        AddTableCellForSmallSize(table, countryName, false, 1, 1, 30);
+        AddTableCellForSmallSize(table, contactNumber.AreaCode ?? string.Empty, false, 1, 1, 30);
+        AddTableCellForSmallSize(table, contactNumber.Number ?? string.Empty, false, 1, 1, 30);
         // The office block continues the same row. It has no Sr.No or Particulars cells of its
         // own.
-        fvciTelephoneNumberDetails = contactData.office;
-        countrymastercountryName = countrymaster == null ? string.Empty : ((IEnumerable<dynamic>)countrymaster).FirstOrDefault(i => (string)i.country_code == fvciTelephoneNumberDetails.CountryCode?.short_code)?.country_name ?? string.Empty;
-        AddTableCellForSmallSize(table, countrymastercountryName, false, 1, 1, 30);
-        AddTableCellForSmallSize(table, fvciTelephoneNumberDetails.AreaCode ?? string.Empty, false, 1, 1, 30);
-        AddTableCellForSmallSize(table, fvciTelephoneNumberDetails.Number ?? string.Empty, false, 1, 1, 30);
+        contactNumber = contactData.office;
+        countryName = countrymaster == null ? string.Empty : ((IEnumerable<dynamic>)countrymaster).FirstOrDefault(i => (string)i.country_code == contactNumber.CountryCode?.short_code)?.country_name ?? string.Empty;
+        AddTableCellForSmallSize(table, countryName, false, 1, 1, 30);
+        AddTableCellForSmallSize(table, contactNumber.AreaCode ?? string.Empty, false, 1, 1, 30);
+        AddTableCellForSmallSize(table, contactNumber.Number ?? string.Empty, false, 1, 1, 30);
 
-        fvciTelephoneNumberDetails = contactData.registeredFax;
+        contactNumber = contactData.registeredFax;
         AddTableCellForSmallSize(table, "2.", false, 1, 1, 30);
         AddTableCellForSmallSize(table, "Fax Number", false, 1, 1, 30);
-        countrymastercountryName = countrymaster == null ? string.Empty : ((IEnumerable<dynamic>)countrymaster).FirstOrDefault(i => (string)i.country_code == fvciTelephoneNumberDetails.CountryCode?.short_code)?.country_name ?? string.Empty;
-        AddTableCellForSmallSize(table, countrymastercountryName, false, 1, 1, 30);
-        AddTableCellForSmallSize(table, fvciTelephoneNumberDetails.AreaCode ?? string.Empty, false, 1, 1, 30);
-        AddTableCellForSmallSize(table, fvciTelephoneNumberDetails.Number ?? string.Empty, false, 1, 1, 30);
-        fvciTelephoneNumberDetails = contactData.officeFax;
-        countrymastercountryName = countrymaster == null ? string.Empty : ((IEnumerable<dynamic>)countrymaster).FirstOrDefault(i => (string)i.country_code == fvciTelephoneNumberDetails.CountryCode?.short_code)?.country_name ?? string.Empty;
-        AddTableCellForSmallSize(table, countrymastercountryName, false, 1, 1, 30);
-        AddTableCellForSmallSize(table, fvciTelephoneNumberDetails.AreaCode ?? string.Empty, false, 1, 1, 30);
-        AddTableCellForSmallSize(table, fvciTelephoneNumberDetails.Number ?? string.Empty, false, 1, 1, 30);
+        countryName = countrymaster == null ? string.Empty : ((IEnumerable<dynamic>)countrymaster).FirstOrDefault(i => (string)i.country_code == contactNumber.CountryCode?.short_code)?.country_name ?? string.Empty;
+        AddTableCellForSmallSize(table, countryName, false, 1, 1, 30);
+        AddTableCellForSmallSize(table, contactNumber.AreaCode ?? string.Empty, false, 1, 1, 30);
+        AddTableCellForSmallSize(table, contactNumber.Number ?? string.Empty, false, 1, 1, 30);
+        contactNumber = contactData.officeFax;
+        countryName = countrymaster == null ? string.Empty : ((IEnumerable<dynamic>)countrymaster).FirstOrDefault(i => (string)i.country_code == contactNumber.CountryCode?.short_code)?.country_name ?? string.Empty;
+        AddTableCellForSmallSize(table, countryName, false, 1, 1, 30);
+        AddTableCellForSmallSize(table, contactNumber.AreaCode ?? string.Empty, false, 1, 1, 30);
+        AddTableCellForSmallSize(table, contactNumber.Number ?? string.Empty, false, 1, 1, 30);
 
         AddTableCellForSmallSize(table, "3.", false, 1, 1, 30);
         AddTableCellForSmallSize(table, "Mobile Number", false, 1, 1, 30);

@@ -115,7 +115,7 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         AddParagraph(document, "+ Add (Add rows at b) and c) in case of Multiple Tax Residency details)", arialFont, leftMargin);
     }
 
-    private static void AddTableAddress(Document document, Application data)
+    private static void AddRegisteredAddressTable(Document document, Application data)
     {
         // registeredOffice is not null-checked, so an application without it fails on the first
         // field read below.
@@ -144,7 +144,7 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         document.Add(table);
     }
 
-    private static void AddTableAddress2(Document document, Application data)
+    private static void AddIndiaOfficeAddressTable(Document document, Application data)
     {
         // Same as the registered office: officeInIndia must be present, or the first field read
         // throws.

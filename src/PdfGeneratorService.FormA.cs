@@ -47,7 +47,7 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         float width = 500 - leftMargin;
         float height = 25;
 
-        DrawRectangles(cb, x, y, width, height);
+        DrawRectangle(cb, x, y, width, height);
         // ekycData is never null after this line. A missing eKYC form becomes an empty Ekyc, so
         // its fields fall back to the "N/A" or empty-text defaults below.
         var ekycData = data.ekycForm ?? new Ekyc();
@@ -66,7 +66,7 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         // The flow position is read again before every box. The blank paragraphs and tables added
         // since the last box have moved it down.
         y = writer.GetVerticalPosition(true) - 30;
-        DrawRectangles(cb, x, y, width, height);
+        DrawRectangle(cb, x, y, width, height);
         ColumnText.ShowTextAligned(cb, Element.ALIGN_LEFT, new Phrase(ekycData?.applicantOtherName.OtherNameField ?? "", arialBoldFont), x + 20, y + height / 2 - 5, 0);
 
         document.Add(new Paragraph(" "));
@@ -80,7 +80,7 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         AddParagraph(document, "5.  Legal form of the applicant and the law under which it is incorporated, established or registered:", arialBoldFont, leftMargin);
         document.Add(new Paragraph(" "));
         y = writer.GetVerticalPosition(true) - 30;
-        DrawRectangles(cb, x, y, width, height);
+        DrawRectangle(cb, x, y, width, height);
         ColumnText.ShowTextAligned(cb, Element.ALIGN_LEFT, new Phrase(data.ekycForm?.LegalForm ?? "N/A", arialBoldFont), x + 20, y + height / 2 - 5, 0);
 
         document.Add(new Paragraph(" "));
@@ -89,12 +89,12 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         document.Add(new Paragraph(" "));
         AddParagraph(document, "7.  Address & Communication Details", arialBoldFont, leftMargin);
         AddParagraph(document, "7.1. Registered Address of the Applicant:", arialBoldFont, leftMargin);
-        AddTableAddress(document, data);
+        AddRegisteredAddressTable(document, data);
         document.Add(new Paragraph(" "));
         AddParagraph(document, "7.2. Office Address of the Applicant", arialBoldFont, leftMargin);
         AddParagraph(document, "(If applicant has an office in India also, please provide separate entry for the same):", arialFont, leftMargin);
         document.Add(new Paragraph(" "));
-        AddTableAddress2(document, data);
+        AddIndiaOfficeAddressTable(document, data);
         document.Add(new Paragraph(" ")); document.Add(new Paragraph(" "));
         AddParagraph(document, "7.3 Address of Communication/Correspondence -", arialBoldFont, leftMargin);
         AddParagraph(document, "(Please tick as applicable)", arialFont, leftMargin);
@@ -102,15 +102,15 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         document.Add(new Paragraph(" "));
         AddParagraph(document, "7.4 Contact Details: ", arialBoldFont, leftMargin);
         document.Add(new Paragraph(" "));
-        AddContactDetailstable(document, data);
+        AddContactDetailsTable(document, data);
         document.Add(new Paragraph(" "));
         AddParagraph(document, "8.  Information pertaining to Investment Manager:", arialBoldFont, leftMargin);
         document.Add(new Paragraph(" "));
-        AddInvestmenttable(document, data);
+        AddInvestmentManagerTable(document, data);
         document.Add(new Paragraph(" "));
         AddParagraph(document, "9.  Information pertaining to the Compliance officer:", arialBoldFont, leftMargin);
         document.Add(new Paragraph(" "));
-        AddCompilancetable(document, data);
+        AddComplianceOfficerTable(document, data);
         document.Add(new Paragraph(" "));
         AddParagraph(document, "10.  Information regarding Ultimate Beneficial Owner (End Natural Person):", arialBoldFont, leftMargin);
         AddParagraph(document, "10.1. Individual Custodian/ Designated Depository Participant (DDPs) may seek additional documentation/ownership" +
@@ -158,7 +158,7 @@ public partial class PdfGeneratorService : IPdfGeneratorService
             document.Add(paragraph);
         }
         document.Add(new Paragraph(" "));
-        AddBeneficiforyTable(document, data);
+        AddBeneficialOwnerTable(document, data);
         document.Add(new Paragraph(" ")); document.Add(new Paragraph(" "));
         AddParagraph(document, "10.2 Does it have few persons or persons of the same family holding beneficial ownership and control?", arialBoldFont, leftMargin);
         AddParagraph(document, ekycData != null && ekycData.beneficialOwnership == true ? "Yes" : "No", arialFont, leftMargin);
@@ -173,7 +173,7 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         document.Add(new Paragraph(" "));
         AddParagraph(document, "If any other entity or investment vehicle, please give details:", arialBoldFont, leftMargin);
         y = writer.GetVerticalPosition(true) - 30;
-        DrawRectangles(cb, x, y, width, height);
+        DrawRectangle(cb, x, y, width, height);
         ColumnText.ShowTextAligned(cb, Element.ALIGN_LEFT, new Phrase(data.ekycForm?.applicantType?.ApplicantTypeOtherEntity ?? "", arialBoldFont), x + 20, y + height / 2 - 5, 0);
 
         document.Add(new Paragraph(" "));
@@ -341,23 +341,23 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         document.Add(new Paragraph(" "));
         AddParagraph(document, "a) Details of Designated Depository Participant", arialBoldFont, leftMargin);
         document.Add(new Paragraph(" "));
-        AddDepParticipantTable(document, data);
+        AddDesignatedDepositoryParticipantTable(document, data);
         AddParagraph(document, "b) Details of Custodian", arialBoldFont, leftMargin);
         document.Add(new Paragraph(" "));
-        AddDCustodianTable(document, data);
+        AddCustodianDetailsTable(document, data);
         AddParagraph(document, "c) Details of Depository Participant", arialBoldFont, leftMargin);
         document.Add(new Paragraph(" "));
-        AddDParticipantTable(document, data);
+        AddDepositoryParticipantTable(document, data);
         AddParagraph(document, "20.  Details of the designated bank", arialBoldFont, leftMargin);
         document.Add(new Paragraph(" "));
-        AddDesBankTable(document, data);
+        AddDesignatedBankTable(document, data);
         document.Add(new Paragraph(" "));
 
         AddParagraph(document, "21. Details of Prior association with Indian securities market", arialBoldFont, leftMargin);
         AddParagraph(document, "Whether the applicant is/was anytime associated with Indian securities market in any"+
             "capacity? " + (data.registrationForm?.PriorAssociation?.PriorAssociationRadio == true ? "Yes" : "No"), arialFont, leftMargin);
         document.Add(new Paragraph(" "));
-        AddIndianSecTable(document, data);
+        AddPriorAssociationTable(document, data);
         document.Add(new Paragraph(" "));
         AddParagraph(document, "22.  Whether the applicant already holds Permanent Account Number (PAN)?", arialBoldFont, leftMargin);
         AddParagraph(document, data.registrationForm?.HasPan?.HasPanRadio == true ? "Yes" : "No", arialFont, leftMargin);

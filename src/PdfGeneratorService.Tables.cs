@@ -10,7 +10,7 @@ using System.Linq;
 public partial class PdfGeneratorService : IPdfGeneratorService
 {
     #region Table Functions
-    private static void AddInvestmenttable(Document document, SELVOTEC.Models.Application.Application data)
+    private static void AddInvestmentManagerTable(Document document, SELVOTEC.Models.Application.Application data)
     {
         // Initialize data
         var fvciInvestmentManagerDetails = data.ekycForm.investmentManager;
@@ -38,7 +38,7 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         AddTableCellForSmallSize(FVCIInvestmenttable, "E-mail id\n" + fvciInvestmentManagerDetails.EmailId, false, 4, 1, height: 30);
         document.Add(FVCIInvestmenttable);
     }
-    private static void AddCompilancetable(Document document, SELVOTEC.Models.Application.Application data)
+    private static void AddComplianceOfficerTable(Document document, SELVOTEC.Models.Application.Application data)
     {
         var complianceOfficer = data.ekycForm.complianceOfficerInfo;
 
@@ -65,7 +65,7 @@ public partial class PdfGeneratorService : IPdfGeneratorService
 
         document.Add(table);
     }
-    private static void AddBeneficiforyTable(Document document, SELVOTEC.Models.Application.Application data)
+    private static void AddBeneficialOwnerTable(Document document, SELVOTEC.Models.Application.Application data)
     {
         var table = new PdfPTable(8)
         {
@@ -85,15 +85,15 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         AddTableCell(table, "Tax Number/Residency Social Security Number/Passport Number of BO/any other Government issued identity document (example Driving Licence) [Please provide any]", true, 1, 2, height: 220);
         // Owners from every signatory row are merged into one list. Serial numbers therefore run
         // on across signatory rows instead of restarting at 1.
-        var ownerDetailsList = data.anextureForm.SignatoryRows;
+        var signatoryRows = data.anextureForm.SignatoryRows;
 
-        List<SELVOTEC.Models.Application.OwnerDetail> flattenedList = new List<SELVOTEC.Models.Application.OwnerDetail>();
+        List<SELVOTEC.Models.Application.OwnerDetail> ownerDetails = new List<SELVOTEC.Models.Application.OwnerDetail>();
 
-        if (ownerDetailsList != null)
+        if (signatoryRows != null)
         {
-            foreach (SELVOTEC.Models.Application.SignatoryRow signatoryRow in ownerDetailsList)
+            foreach (SELVOTEC.Models.Application.SignatoryRow signatoryRow in signatoryRows)
             {
-                flattenedList.AddRange(signatoryRow.OwnerDetails);
+                ownerDetails.AddRange(signatoryRow.OwnerDetails);
             }
         }
 
@@ -109,28 +109,28 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         AddTableCell(table, "(6)", false, height: 25);
         AddTableCell(table, "(7)", false, height: 25);
         AddTableCell(table, "(8)", false, height: 25);
-        if (flattenedList != null)
+        if (ownerDetails != null)
         {
-            for (int i = 0; i < flattenedList.Count; i++)
+            for (int i = 0; i < ownerDetails.Count; i++)
             {
                 // Each owner adds exactly eight cells, one full row, starting with its 1-based
                 // serial number. An empty list leaves only the header and numbering rows.
                 AddTableCell(table, (i + 1).ToString(), false, height: 25);
-                AddTableCell(table, flattenedList[i].NameAddressOfBo ?? string.Empty, false, height: 25);
+                AddTableCell(table, ownerDetails[i].NameAddressOfBo ?? string.Empty, false, height: 25);
 
-                AddTableCell(table, flattenedList[i].DateOfBirthOfBo.ToString() ?? string.Empty, false, height: 25);
-                AddTableCell(table, flattenedList[i].TaxResidencyJuridiction?.name ?? string.Empty, false, height: 25);
-                AddTableCell(table, flattenedList[i].Nationality?.name ?? string.Empty, false, height: 25);
-                AddTableCell(table, flattenedList[i].ActingAloneOrMoreNaturalPerson ?? string.Empty, false, height: 25);
-                AddTableCell(table, flattenedList[i].BoGroupPercentageShareHolding ?? string.Empty, false, height: 25);
-                AddTableCell(table, flattenedList[i].IdentityDocument ?? string.Empty, false, height: 25);
+                AddTableCell(table, ownerDetails[i].DateOfBirthOfBo.ToString() ?? string.Empty, false, height: 25);
+                AddTableCell(table, ownerDetails[i].TaxResidencyJuridiction?.name ?? string.Empty, false, height: 25);
+                AddTableCell(table, ownerDetails[i].Nationality?.name ?? string.Empty, false, height: 25);
+                AddTableCell(table, ownerDetails[i].ActingAloneOrMoreNaturalPerson ?? string.Empty, false, height: 25);
+                AddTableCell(table, ownerDetails[i].BoGroupPercentageShareHolding ?? string.Empty, false, height: 25);
+                AddTableCell(table, ownerDetails[i].IdentityDocument ?? string.Empty, false, height: 25);
 
             }
         }
 
         document.Add(table);
     }
-    private static void AddBeneficiforyTablePending(Document document, SELVOTEC.Models.Application.Application data)
+    private static void AddBeneficialOwnerTablePending(Document document, SELVOTEC.Models.Application.Application data)
     {
 
     }
@@ -368,7 +368,7 @@ public partial class PdfGeneratorService : IPdfGeneratorService
 
         document.Add(table);
     }
-    private static void AddDepParticipantTable(Document document, SELVOTEC.Models.Application.Application data)
+    private static void AddDesignatedDepositoryParticipantTable(Document document, SELVOTEC.Models.Application.Application data)
     {
         var table = new PdfPTable(2) { WidthPercentage = 80 };
         table.SetWidths(new float[] { 3, 3 });
@@ -382,7 +382,7 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         document.Add(table);
     }
 
-    private static void AddDCustodianTable(Document document, SELVOTEC.Models.Application.Application data)
+    private static void AddCustodianDetailsTable(Document document, SELVOTEC.Models.Application.Application data)
     {
         var table = new PdfPTable(2) { WidthPercentage = 80 };
         table.SetWidths(new float[] { 3, 3 });
@@ -395,7 +395,7 @@ public partial class PdfGeneratorService : IPdfGeneratorService
 
         document.Add(table);
     }
-    private static void AddDParticipantTable(Document document, SELVOTEC.Models.Application.Application data)
+    private static void AddDepositoryParticipantTable(Document document, SELVOTEC.Models.Application.Application data)
     {
         var table = new PdfPTable(2) { WidthPercentage = 80 };
         table.SetWidths(new float[] { 3, 3 });
@@ -408,7 +408,7 @@ public partial class PdfGeneratorService : IPdfGeneratorService
 
         document.Add(table);
     }
-    private static void AddDesBankTable(Document document, SELVOTEC.Models.Application.Application data)
+    private static void AddDesignatedBankTable(Document document, SELVOTEC.Models.Application.Application data)
     {
         var table = new PdfPTable(2) { WidthPercentage = 80 };
         table.SetWidths(new float[] { 3, 3 });
@@ -421,7 +421,7 @@ public partial class PdfGeneratorService : IPdfGeneratorService
 
         document.Add(table);
     }
-    private static void AddIndianSecTable(Document document, SELVOTEC.Models.Application.Application data)
+    private static void AddPriorAssociationTable(Document document, SELVOTEC.Models.Application.Application data)
     {
         var table = new PdfPTable(4) { WidthPercentage = 80 };
 
@@ -473,10 +473,6 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         var font = FontFactory.GetFont("Arial", 12, isHeader ? Font.BOLD : Font.NORMAL);
 
         var cell = new PdfPCell(new Phrase(text, font)) { FixedHeight = height };
-        if (height != 25)
-        {
-            cell.FixedHeight = height;
-        }
         cell.HorizontalAlignment = Element.ALIGN_CENTER;
         if (colspan > 1) cell.Colspan = colspan;
         if (rowspan > 1) cell.Rowspan = rowspan;
@@ -491,10 +487,6 @@ public partial class PdfGeneratorService : IPdfGeneratorService
     {
 
         var cell = new PdfPCell(text) { FixedHeight = height };
-        if (height != 25)
-        {
-            cell.FixedHeight = height;
-        }
         cell.HorizontalAlignment = Element.ALIGN_CENTER;
         if (colspan > 1) cell.Colspan = colspan;
         if (rowspan > 1) cell.Rowspan = rowspan;
@@ -504,13 +496,13 @@ public partial class PdfGeneratorService : IPdfGeneratorService
     /// <summary>
     /// Adds a pair of cells with no span or centring, so it always fills exactly two columns.
     /// </summary>
-    private static void AddTableCell(PdfPTable table, string text1, string text2, bool isHeader)
+    private static void AddTableCell(PdfPTable table, string label, string value, bool isHeader)
     {
 
         var font = FontFactory.GetFont("Arial", 12, isHeader ? Font.BOLD : Font.NORMAL);
 
-        var cell = new PdfPCell(new Phrase(text1, font)) { FixedHeight = 25 };
-        var cell2 = new PdfPCell(new Phrase(text2, font)) { FixedHeight = 25 };
+        var cell = new PdfPCell(new Phrase(label, font)) { FixedHeight = 25 };
+        var cell2 = new PdfPCell(new Phrase(value, font)) { FixedHeight = 25 };
 
         table.AddCell(cell);
         table.AddCell(cell2);
@@ -541,7 +533,7 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         canvas.RestoreState();
     }
 
-    private static void DrawRectangles(PdfContentByte canvas, float x, float y, float width, float height)
+    private static void DrawRectangle(PdfContentByte canvas, float x, float y, float width, float height)
     {
         // Save and restore keep the 0.5 line width and stroke colour local to this rectangle.
         canvas.SaveState();
@@ -560,15 +552,15 @@ public partial class PdfGeneratorService : IPdfGeneratorService
     /// The same indentation is applied on both sides, so the text block stays centred between the
     /// margins.
     /// </summary>
-    private static void AddParagraph(Document document, string text, iTextSharp.text.Font font, float indententation)
+    private static void AddParagraph(Document document, string text, iTextSharp.text.Font font, float indentation)
     {
         Paragraph paragraph = new Paragraph(text, font);
-        paragraph.IndentationLeft = indententation;
-        paragraph.IndentationRight = indententation;
+        paragraph.IndentationLeft = indentation;
+        paragraph.IndentationRight = indentation;
         document.Add(paragraph);
     }
 
-    private static void AddHeadingParagraph(Document document, string text, iTextSharp.text.Font font, float indententation)
+    private static void AddHeadingParagraph(Document document, string text, iTextSharp.text.Font font, float indentation)
     {
         Paragraph paragraph = new Paragraph(text, font);
         paragraph.Alignment = Element.ALIGN_CENTER;

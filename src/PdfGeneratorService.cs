@@ -62,11 +62,11 @@ public partial class PdfGeneratorService : IPdfGeneratorService
             var countryDict = countryMasterData.Data as Dictionary<string, IEnumerable<object>>;
             // Unlike the other lists, an empty country list is also skipped, keeping the old
             // country list.
-            if (countryDict != null && countryDict.TryGetValue("country", out var nationalities) && nationalities != null && nationalities.Any())
+            if (countryDict != null && countryDict.TryGetValue("country", out var countries) && countries != null && countries.Any())
             {
                 // Round-trips through JArray so the list becomes Json.NET objects readable through
                 // dynamic.
-                JArray countryJArray = JArray.FromObject(nationalities);
+                JArray countryJArray = JArray.FromObject(countries);
                 if(countryJArray!=null){
                 countrymaster = countryJArray.ToObject<List<dynamic>>();
                 }
@@ -90,9 +90,9 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         if (identitymasterData != null && identitymasterData.Data != null)
         {
             var identitymasterDict = identitymasterData.Data as Dictionary<string, IEnumerable<object>>;
-            if (identitymasterDict != null && identitymasterDict.TryGetValue("proof_of_identity", out var identitymatserData) && identitymatserData != null)
+            if (identitymasterDict != null && identitymasterDict.TryGetValue("proof_of_identity", out var identityMasterData) && identityMasterData != null)
             { 
-                JArray identityJArray = JArray.FromObject(identitymatserData);
+                JArray identityJArray = JArray.FromObject(identityMasterData);
                 identitymaster = identityJArray.ToObject<List<dynamic>>();
             }
         }
@@ -101,9 +101,9 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         if (addressmasterData != null && addressmasterData.Data != null)
         {
             var addressmasterDict = addressmasterData.Data as Dictionary<string, IEnumerable<object>>;
-            if (addressmasterDict != null && addressmasterDict.TryGetValue("proof_of_address", out var addressmatserData) && addressmatserData != null)
+            if (addressmasterDict != null && addressmasterDict.TryGetValue("proof_of_address", out var addressMasterData) && addressMasterData != null)
             { 
-                JArray addressJArray = JArray.FromObject(addressmatserData);
+                JArray addressJArray = JArray.FromObject(addressMasterData);
                 addressmaster = addressJArray.ToObject<List<dynamic>>();
             }
         }
@@ -149,9 +149,9 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         if (countryMasterData != null && countryMasterData.Data != null)
         {
             var countryDict = countryMasterData.Data as Dictionary<string, IEnumerable<object>>;
-            if (countryDict != null && countryDict.TryGetValue("country", out var nationalities) && nationalities != null && nationalities.Any())
+            if (countryDict != null && countryDict.TryGetValue("country", out var countries) && countries != null && countries.Any())
             {
-                JArray countryJArray = JArray.FromObject(nationalities);
+                JArray countryJArray = JArray.FromObject(countries);
                 if(countryJArray!=null){
                 countrymaster = countryJArray.ToObject<List<dynamic>>();
                 }
@@ -175,9 +175,9 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         if (identitymasterData != null && identitymasterData.Data != null)
         {
             var identitymasterDict = identitymasterData.Data as Dictionary<string, IEnumerable<object>>;
-            if (identitymasterDict != null && identitymasterDict.TryGetValue("proof_of_identity", out var identitymatserData) && identitymatserData != null)
+            if (identitymasterDict != null && identitymasterDict.TryGetValue("proof_of_identity", out var identityMasterData) && identityMasterData != null)
             { 
-                JArray identityJArray = JArray.FromObject(identitymatserData);
+                JArray identityJArray = JArray.FromObject(identityMasterData);
                 identitymaster = identityJArray.ToObject<List<dynamic>>();
             }
         }
@@ -186,9 +186,9 @@ public partial class PdfGeneratorService : IPdfGeneratorService
         if (addressmasterData != null && addressmasterData.Data != null)
         {
             var addressmasterDict = addressmasterData.Data as Dictionary<string, IEnumerable<object>>;
-            if (addressmasterDict != null && addressmasterDict.TryGetValue("proof_of_address", out var addressmatserData) && addressmatserData != null)
+            if (addressmasterDict != null && addressmasterDict.TryGetValue("proof_of_address", out var addressMasterData) && addressMasterData != null)
             { 
-                JArray addressJArray = JArray.FromObject(addressmatserData);
+                JArray addressJArray = JArray.FromObject(addressMasterData);
                 addressmaster = addressJArray.ToObject<List<dynamic>>();
             }
         }

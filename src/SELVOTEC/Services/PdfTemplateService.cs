@@ -312,9 +312,6 @@ namespace SELVOTEC.Services
                 fields["InfoBasicOfOwnershipBoDetails"].SetValue(allInfoBo);
         }
 
-        // InformationOfSaSmFvciApplicant
-        var saSm = application.InformationOfSaSmFvciApplicant;
-
         // SubClassDetails (array)
         if (application.SubClassDetails != null && application.SubClassDetails.Any())
         {
