@@ -185,7 +185,7 @@ namespace SELVOTEC.Data
 
 
         // ✅ Ensures transaction uses the correct shared connection
-        public async Task<T> QuerySingleAsync<T>(string sql, object parameters = null, IDbTransaction transaction = null, CommandType commandType = CommandType.Text)
+        public async Task<T> QuerySingleOrDefaultAsync<T>(string sql, object parameters = null, IDbTransaction transaction = null, CommandType commandType = CommandType.Text)
         {
             try
             {

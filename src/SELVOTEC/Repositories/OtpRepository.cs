@@ -39,7 +39,7 @@ namespace SELVOTEC.Repositories
         {
             try
             {
-                return await _dbContext.QuerySingleAsync<OtpRecord?>(
+                return await _dbContext.QuerySingleOrDefaultAsync<OtpRecord?>(
                     "exec SP_GetOtpRecord @UrId, @UserId, @Otp",
                     new { UrId = urId, UserId = userId, Otp = otp }, commandType: CommandType.Text);
             }

@@ -25,7 +25,7 @@ namespace SELVOTEC.Repositories
 
             try
             {
-                var result = await _dbContext.QuerySingleAsync<int>(
+                var result = await _dbContext.QuerySingleOrDefaultAsync<int>(
                     "exec SP_IsSessionValid @UserId, @JwtToken",
                     new { UserId = userId, JwtToken = jwtToken }
                 );
@@ -96,7 +96,7 @@ namespace SELVOTEC.Repositories
 
             try
             {
-                var result = await _dbContext.QuerySingleAsync<int>(
+                var result = await _dbContext.QuerySingleOrDefaultAsync<int>(
                    "exec SP_HasActiveSession @UserId",
                    new { UserId = userId }
                );

@@ -25,7 +25,7 @@ namespace SELVOTEC.Repositories.AuthRepositories
         {
             try
             {
-                var role = await _dbContext.QuerySingleAsync<Role?>(
+                var role = await _dbContext.QuerySingleOrDefaultAsync<Role?>(
                    $"exec SP_GetUserRole @UserId",
                 new { UserId = userId },
                 commandType: CommandType.Text);

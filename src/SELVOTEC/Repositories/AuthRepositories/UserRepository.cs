@@ -30,7 +30,7 @@ namespace SELVOTEC.Repositories.AuthRepositories
             {
                 // Returns 0 on any failure, including an email with no row, since the exception is
                 // swallowed.
-                var userId = await _dbContext.QuerySingleAsync<int>(
+                var userId = await _dbContext.QuerySingleOrDefaultAsync<int>(
                     $"exec SP_GetUserRegistrationId @EmailId",
                     new { EmailId = email_id }, commandType: CommandType.Text);
 
@@ -46,7 +46,7 @@ namespace SELVOTEC.Repositories.AuthRepositories
 
 
         /// <summary>
-        /// DBContextDapper.QuerySingleAsync gives null when there is no row, so a missing user takes
+        /// DBContextDapper.QuerySingleOrDefaultAsync gives null when there is no row, so a missing user takes
         /// the null branch below; a database error surfaces as InvalidOperationException.
         /// </summary>
         public async Task<User> GetUserByEmailAsync(string email_id)
@@ -55,7 +55,7 @@ namespace SELVOTEC.Repositories.AuthRepositories
             {
                 _logger.LogInformation("Fetching user by email: {Email}", email_id);
 
-                var result = await _dbContext.QuerySingleAsync<User>(
+                var result = await _dbContext.QuerySingleOrDefaultAsync<User>(
                     $"exec SP_GetUserByEmail @EmailId",
                     new { EmailId = email_id }, commandType: CommandType.Text);
 
@@ -81,7 +81,7 @@ namespace SELVOTEC.Repositories.AuthRepositories
         {
             try
             {
-                var result = await _dbContext.QuerySingleAsync<UserRolePermisison>(
+                var result = await _dbContext.QuerySingleOrDefaultAsync<UserRolePermisison>(
                     $"exec SP_GetUserRolePermission @UserID",
                     new { UserID = user_id }, commandType: CommandType.Text);
 
@@ -126,7 +126,7 @@ namespace SELVOTEC.Repositories.AuthRepositories
         {
             try
             {
-                var result = await _dbContext.QuerySingleAsync<UserProfileDto?>(
+                var result = await _dbContext.QuerySingleOrDefaultAsync<UserProfileDto?>(
                     $"exec SP_GetUserProfileById @UserId",
                 new { UserId = userId },
                 commandType: CommandType.Text);

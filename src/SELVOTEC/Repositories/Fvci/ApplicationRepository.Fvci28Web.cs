@@ -161,9 +161,9 @@ namespace SELVOTEC.Repositories.Fvci
             // below.
             regenerateMgmtOffLst(managingOfficials, manOffDetails, ref regForm);
             regenerateTaxResLst(taxResidencies, ref regForm);
-            regenerateInternationalKYCLst(informationOfSaSmFvciApplicants, ref application);
+            regenerateSaSmApplicantLst(informationOfSaSmFvciApplicants, ref application);
             // The same SA/SM applicant rows feed both the application and the declaration form.
-            regenerateIntKycLst(informationOfSaSmFvciApplicants, declarationForm);
+            regenerateSaSmApplicantLst(informationOfSaSmFvciApplicants, declarationForm);
             regenerateMaterialShareholdersLst(materialShareholders, declarationForm);
 
             // Signatories are attached only when an eKyc row exists; otherwise the rows read into
@@ -178,7 +178,7 @@ namespace SELVOTEC.Repositories.Fvci
             // had after mapping instead of an empty list.
             if (beneficialOwners != null && beneficialOwners.Count > 0)
             {
-                anextureForm.beneficialOwners = regenerate(beneficialOwners, false);
+                anextureForm.beneficialOwners = regenerateBeneficialOwnerLst(beneficialOwners, false);
             }
             if (managers != null && managers.Count > 0)
             {

@@ -5,7 +5,6 @@ using SELVOTEC.Data;
 using SELVOTEC.Interfaces;
 using SELVOTEC.Models.Application;
 using SELVOTEC.Models.Fvci;
-using User = SELVOTEC.Common.ObjectHelper;
 using SELVOTEC.Models.Common;
 
 namespace SELVOTEC.Repositories.Fvci
@@ -29,7 +28,7 @@ namespace SELVOTEC.Repositories.Fvci
                         return null;
                     }
                     var personalDetail = await baseRepo.SelectAsync<PersonalDetail>($"SELECT * FROM [Fvci].[PersonalDetail] WHERE UserId = {userId} and ApplicationId = '{safeApplicationId}';");
-                    if (!User.IsNullOrEmpty(personalDetail))
+                    if (!ObjectHelper.IsNullOrEmpty(personalDetail))
                     {
                         appInfo.PersonalDetail = personalDetail;
                         appInfo.PersonalDetailJsonfile = new JsonServices().SerializeJson<PersonalDetail>(personalDetail);
@@ -42,7 +41,7 @@ namespace SELVOTEC.Repositories.Fvci
                     appInfo.PersonalInformationStatus = (await GetSectionMasterStatus(userId, applicationId, ApplicationSectionMaster.Personal_Information.GetEnumDescription()))?.SectionStatus;
                     var addressDetail = await baseRepo.GetAsync<FvciAddressDetails>($"SELECT * FROM [Fvci].[AddressDetails] WHERE UserId = {userId} and ApplicationId = '{safeApplicationId}';") ?? new FvciAddressDetails();
                     // Get Address Master Details on the behalf of short code/short name ..
-                    if (!User.IsNullOrEmpty(addressDetail))
+                    if (!ObjectHelper.IsNullOrEmpty(addressDetail))
                     {
                         addressDetail.Country_Data = await GetCountryMaster(addressDetail.Country ?? string.Empty);
                         addressDetail.PermAddrCountry_Data = await GetCountryMaster(addressDetail.PermAddrCountry ?? string.Empty);
@@ -57,7 +56,7 @@ namespace SELVOTEC.Repositories.Fvci
                     }
                     appInfo.AddressInformationStatus = (await GetSectionMasterStatus(userId, applicationId, ApplicationSectionMaster.Address_Information.GetEnumDescription()))?.SectionStatus;
                     var identityDetails = await baseRepo.SelectAsync<FvciIdentityAndProofDetails>($"SELECT * FROM [Fvci].[IdentityAndProofDetails] WHERE UserId = {userId} and ApplicationId = '{safeApplicationId}' and IsActive = 1;");
-                    if (!User.IsNullOrEmpty(identityDetails))
+                    if (!ObjectHelper.IsNullOrEmpty(identityDetails))
                     {
                         appInfo.IdentityAndProofDetails = identityDetails;
                         appInfo.IdentityAndProofDetailsJsonfile = new JsonServices().SerializeJson<List<FvciIdentityAndProofDetails>>(identityDetails);
@@ -71,7 +70,7 @@ namespace SELVOTEC.Repositories.Fvci
 
 
                     var debitDetails = await baseRepo.GetAsync<FvciDematDebitAccountDetails>($"SELECT * FROM Fvci.DematDebitAccountDetail WHERE userid={userId} and applicationid = '{safeApplicationId}';");
-                    if (!User.IsNullOrEmpty(debitDetails))
+                    if (!ObjectHelper.IsNullOrEmpty(debitDetails))
                     {
                         appInfo.DebitAccountDetails = debitDetails;
                         appInfo.DebitAccountDetailsJsonfile = new JsonServices().SerializeJson<FvciDematDebitAccountDetails>(debitDetails);
@@ -84,7 +83,7 @@ namespace SELVOTEC.Repositories.Fvci
 
 
                     var nomineeDetails = await baseRepo.SelectAsync<FvciNomineeDetails>($"SELECT * FROM [Fvci].[NomineeDetails] Where UserId = {userId} and ApplicationId = '{safeApplicationId}' and IsActive=1;");
-                    if (!User.IsNullOrEmpty(nomineeDetails))
+                    if (!ObjectHelper.IsNullOrEmpty(nomineeDetails))
                     {
                         appInfo.NomineeDetails = nomineeDetails;
                         appInfo.NomineeDetailsJsonfile = new JsonServices().SerializeJson<List<FvciNomineeDetails>>(nomineeDetails);
@@ -97,7 +96,7 @@ namespace SELVOTEC.Repositories.Fvci
                     appInfo.NomineeDetailsInformationStatus = (await GetSectionMasterStatus(userId, applicationId, ApplicationSectionMaster.Nominee_Details.GetEnumDescription()))?.SectionStatus;
 
                     var documentDetail = await baseRepo.SelectAsync<FvciFinalSubmitDeclaration>($"SELECT * FROM [Fvci].[FinalSubmitDocuments] WHERE UserId = {userId} and ApplicationId = '{safeApplicationId}' and IsActive = 1;");
-                    if (!User.IsNullOrEmpty(documentDetail))
+                    if (!ObjectHelper.IsNullOrEmpty(documentDetail))
                     {
                         appInfo.Document = documentDetail;
                         appInfo.DocumentJsonfile = new JsonServices().SerializeJson<List<FvciFinalSubmitDeclaration>>(documentDetail);

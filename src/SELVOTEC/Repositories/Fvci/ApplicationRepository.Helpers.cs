@@ -36,12 +36,12 @@ namespace SELVOTEC.Repositories.Fvci
             regForm.taxResidencyRows = taxResidencies.Where(t => t != null).ToList();
         }
 
-        private static void regenerateInternationalKYCLst(List<InformationOfSaSmFvciApplicant> applicants, ref Application application)
+        private static void regenerateSaSmApplicantLst(List<InformationOfSaSmFvciApplicant> applicants, ref Application application)
         {
             application.InformationOfSaSmFvciApplicant = applicants.Where(a => a != null).ToList();
         }
 
-        private static void regenerateIntKycLst(List<InformationOfSaSmFvciApplicant> applicants, DeclarationAndUndertakingForm declarationForm)
+        private static void regenerateSaSmApplicantLst(List<InformationOfSaSmFvciApplicant> applicants, DeclarationAndUndertakingForm declarationForm)
         {
             declarationForm.InformationOfSaSmFvciApplicant = applicants.Where(a => a != null).ToList();
         }
@@ -55,7 +55,7 @@ namespace SELVOTEC.Repositories.Fvci
         /// The non-null owners; unless <paramref name="keepUnnamed"/> is set, owners without a name
         /// are dropped as well.
         /// </summary>
-        private static List<BeneficialOwner> regenerate(List<BeneficialOwner> beneficialOwners, bool keepUnnamed)
+        private static List<BeneficialOwner> regenerateBeneficialOwnerLst(List<BeneficialOwner> beneficialOwners, bool keepUnnamed)
         {
             return beneficialOwners
                 .Where(b => b != null && (keepUnnamed || !string.IsNullOrWhiteSpace(b.NameOfBeneficialOwner)))

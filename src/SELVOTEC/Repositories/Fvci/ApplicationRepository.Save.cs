@@ -60,30 +60,30 @@ namespace SELVOTEC.Repositories.Fvci
                 if (application.ekycForm != null)
                 {
                     var ekyc = application.ekycForm;
-                    var parameters2 = new DynamicParameters();
-                    parameters2.Add("@ApplicationId", application.ApplicationId, DbType.String);
-                    parameters2.Add("@Name", ekyc.Name, DbType.String);
-                    parameters2.Add("@DateOfIncorporation", ekyc.DateOfIncorporation, DbType.DateTime);
-                    parameters2.Add("@DateOfCommencement", ekyc.DateOfCommencement, DbType.DateTime);
-                    parameters2.Add("@PlaceOfIncorporation", ekyc.PlaceOfIncorporation, DbType.String);
-                    parameters2.Add("@CountryOfIncorporation", ekyc.CountryOfIncorporation?.short_code, DbType.String);
-                    parameters2.Add("@CountryCodeOfIncorporation", ekyc.CountryCodeOfIncorporation?.short_code, DbType.String);
-                    parameters2.Add("@LegalForm", ekyc.LegalForm, DbType.String);
-                    parameters2.Add("@LEI", ekyc.LEI, DbType.String);
-                    parameters2.Add("@SameAsAbove", ekyc.SameAsAbove, DbType.Boolean);
-                    parameters2.Add("@CommunicationAddress", ekyc.CommunicationAddress, DbType.String);
-                    parameters2.Add("@UltimateBeneficialOwner", ekyc.ultimateBeneficialOwner, DbType.String);
-                    parameters2.Add("@UltimateBeneficialOwnerHolding", ekyc.ultimateBeneficialOwnerHolding, DbType.String);
-                    parameters2.Add("@BeneficialOwnership", ekyc.beneficialOwnership, DbType.String);
-                    parameters2.Add("@ProofOfIdentity", ekyc.proofOfIdentity, DbType.String);
-                    parameters2.Add("@ProofOfAddress", ekyc.proofOfAddress, DbType.String);
-                    parameters2.Add("@Date", ekyc.Date, DbType.DateTime);
-                    parameters2.Add("@TypeOfEntity", ekyc.TypeOfEntity, DbType.String);
-                    parameters2.Add("@SelectedCity", ekyc.SelectedCity, DbType.String);
-                    parameters2.Add("@PoliticallyExposed", ekyc.PoliticallyExposed, DbType.String);
-                    parameters2.Add("@RelatedToPoliticallyExposed", ekyc.RelatedToPoliticallyExposed, DbType.String);
+                    var ekycParameters = new DynamicParameters();
+                    ekycParameters.Add("@ApplicationId", application.ApplicationId, DbType.String);
+                    ekycParameters.Add("@Name", ekyc.Name, DbType.String);
+                    ekycParameters.Add("@DateOfIncorporation", ekyc.DateOfIncorporation, DbType.DateTime);
+                    ekycParameters.Add("@DateOfCommencement", ekyc.DateOfCommencement, DbType.DateTime);
+                    ekycParameters.Add("@PlaceOfIncorporation", ekyc.PlaceOfIncorporation, DbType.String);
+                    ekycParameters.Add("@CountryOfIncorporation", ekyc.CountryOfIncorporation?.short_code, DbType.String);
+                    ekycParameters.Add("@CountryCodeOfIncorporation", ekyc.CountryCodeOfIncorporation?.short_code, DbType.String);
+                    ekycParameters.Add("@LegalForm", ekyc.LegalForm, DbType.String);
+                    ekycParameters.Add("@LEI", ekyc.LEI, DbType.String);
+                    ekycParameters.Add("@SameAsAbove", ekyc.SameAsAbove, DbType.Boolean);
+                    ekycParameters.Add("@CommunicationAddress", ekyc.CommunicationAddress, DbType.String);
+                    ekycParameters.Add("@UltimateBeneficialOwner", ekyc.ultimateBeneficialOwner, DbType.String);
+                    ekycParameters.Add("@UltimateBeneficialOwnerHolding", ekyc.ultimateBeneficialOwnerHolding, DbType.String);
+                    ekycParameters.Add("@BeneficialOwnership", ekyc.beneficialOwnership, DbType.String);
+                    ekycParameters.Add("@ProofOfIdentity", ekyc.proofOfIdentity, DbType.String);
+                    ekycParameters.Add("@ProofOfAddress", ekyc.proofOfAddress, DbType.String);
+                    ekycParameters.Add("@Date", ekyc.Date, DbType.DateTime);
+                    ekycParameters.Add("@TypeOfEntity", ekyc.TypeOfEntity, DbType.String);
+                    ekycParameters.Add("@SelectedCity", ekyc.SelectedCity, DbType.String);
+                    ekycParameters.Add("@PoliticallyExposed", ekyc.PoliticallyExposed, DbType.String);
+                    ekycParameters.Add("@RelatedToPoliticallyExposed", ekyc.RelatedToPoliticallyExposed, DbType.String);
 
-                    await _dbContext.ExecuteAsync("Upsert_Ekyc", parameters2, commandType: CommandType.StoredProcedure);
+                    await _dbContext.ExecuteAsync("Upsert_Ekyc", ekycParameters, commandType: CommandType.StoredProcedure);
 
                     if (ekyc.taxResidencyRows != null && ekyc.taxResidencyRows.Any())
                     {
@@ -175,7 +175,7 @@ namespace SELVOTEC.Repositories.Fvci
 
                     if (ekyc.contactDetails != null)
                     {
-                        var p = new
+                        var registeredPhone = new
                         {
                             ApplicationId = application.ApplicationId,
                             type = "registered",
@@ -184,7 +184,7 @@ namespace SELVOTEC.Repositories.Fvci
                             Number = ekyc.contactDetails.registered?.Number
                         };
 
-                        var p2 = new
+                        var officePhone = new
                         {
                             ApplicationId = application.ApplicationId,
                             type = "office",
@@ -193,7 +193,7 @@ namespace SELVOTEC.Repositories.Fvci
                             Number = ekyc.contactDetails.office?.Number
                         };
 
-                        var p3 = new
+                        var indianOfficePhone = new
                         {
                             ApplicationId = application.ApplicationId,
                             type = "indianOffice",
@@ -202,7 +202,7 @@ namespace SELVOTEC.Repositories.Fvci
                             Number = ekyc.contactDetails.indianOffice?.Number
                         };
 
-                        var p4 = new
+                        var registeredFax = new
                         {
                             ApplicationId = application.ApplicationId,
                             type = "registeredFax",
@@ -211,7 +211,7 @@ namespace SELVOTEC.Repositories.Fvci
                             Number = ekyc.contactDetails.registeredFax?.Number
                         };
 
-                        var p5 = new
+                        var officeFax = new
                         {
                             ApplicationId = application.ApplicationId,
                             type = "officeFax",
@@ -220,7 +220,7 @@ namespace SELVOTEC.Repositories.Fvci
                             Number = ekyc.contactDetails.officeFax?.Number
                         };
 
-                        var p6 = new
+                        var indianOfficeFax = new
                         {
                             ApplicationId = application.ApplicationId,
                             type = "indianOfficeFax",
@@ -229,7 +229,7 @@ namespace SELVOTEC.Repositories.Fvci
                             Number = ekyc.contactDetails.indianOfficeFax?.Number
                         };
 
-                        var p7 = new
+                        var contactInfo = new
                         {
                             ApplicationId = application.ApplicationId,
                             MobileNumber = ekyc.contactDetails.MobileNumber,
@@ -237,13 +237,13 @@ namespace SELVOTEC.Repositories.Fvci
                             Website = ekyc.contactDetails.Website
                         };
 
-                        await _dbContext.ExecuteAsync("Upsert_ContactInfo", p, commandType: CommandType.StoredProcedure);
-                        await _dbContext.ExecuteAsync("Upsert_ContactInfo", p2, commandType: CommandType.StoredProcedure);
-                        await _dbContext.ExecuteAsync("Upsert_ContactInfo", p3, commandType: CommandType.StoredProcedure);
-                        await _dbContext.ExecuteAsync("Upsert_ContactInfo", p4, commandType: CommandType.StoredProcedure);
-                        await _dbContext.ExecuteAsync("Upsert_ContactInfo", p5, commandType: CommandType.StoredProcedure);
-                        await _dbContext.ExecuteAsync("Upsert_ContactInfo", p6, commandType: CommandType.StoredProcedure);
-                        await _dbContext.ExecuteAsync("Upsert_ContactDetails", p7, commandType: CommandType.StoredProcedure);
+                        await _dbContext.ExecuteAsync("Upsert_ContactInfo", registeredPhone, commandType: CommandType.StoredProcedure);
+                        await _dbContext.ExecuteAsync("Upsert_ContactInfo", officePhone, commandType: CommandType.StoredProcedure);
+                        await _dbContext.ExecuteAsync("Upsert_ContactInfo", indianOfficePhone, commandType: CommandType.StoredProcedure);
+                        await _dbContext.ExecuteAsync("Upsert_ContactInfo", registeredFax, commandType: CommandType.StoredProcedure);
+                        await _dbContext.ExecuteAsync("Upsert_ContactInfo", officeFax, commandType: CommandType.StoredProcedure);
+                        await _dbContext.ExecuteAsync("Upsert_ContactInfo", indianOfficeFax, commandType: CommandType.StoredProcedure);
+                        await _dbContext.ExecuteAsync("Upsert_ContactDetails", contactInfo, commandType: CommandType.StoredProcedure);
                     }
 
                     if (ekyc.investmentManager != null)

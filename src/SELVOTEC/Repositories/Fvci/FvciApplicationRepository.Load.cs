@@ -156,9 +156,9 @@ namespace SELVOTEC.Repositories.Fvci
         {
             var sql = @"exec sp_GetDeclarationUndertakingDetails @ApplicationId";
             var parameters = new { ApplicationId = applicationId };
-            // DBContextDapper.QuerySingleAsync gives null when the procedure returns no row, so an
+            // DBContextDapper.QuerySingleOrDefaultAsync gives null when the procedure returns no row, so an
             // application with no declaration row loads with this section null.
-            var details = await _dbContext.QuerySingleAsync<FvciDeclarationUndertakingDetails>(sql, parameters);
+            var details = await _dbContext.QuerySingleOrDefaultAsync<FvciDeclarationUndertakingDetails>(sql, parameters);
             return details;
         }
 
@@ -193,7 +193,7 @@ namespace SELVOTEC.Repositories.Fvci
             var parameters = new { ApplicationId = applicationId };
             // Unlike the other procedures here, this one is called with a fixed schema prefix and
             // not with _schemaName. No row leaves the section null.
-            var details = await _dbContext.QuerySingleAsync<FvciBenificialOwnershipByControl>(sql, parameters);
+            var details = await _dbContext.QuerySingleOrDefaultAsync<FvciBenificialOwnershipByControl>(sql, parameters);
             return details;
         }
 
@@ -209,9 +209,9 @@ namespace SELVOTEC.Repositories.Fvci
         {
             var sql = @"exec sp_GetKraPermission @ApplicationId";
             var parameters = new { ApplicationId = applicationId };
-            // This read and the other QuerySingleAsync reads give null with no row, and throw with
+            // This read and the other QuerySingleOrDefaultAsync reads give null with no row, and throw with
             // duplicates, which fails the whole load.
-            var details = await _dbContext.QuerySingleAsync<FvciKraPermission>(sql, parameters);
+            var details = await _dbContext.QuerySingleOrDefaultAsync<FvciKraPermission>(sql, parameters);
             return details;
         }
 
@@ -220,7 +220,7 @@ namespace SELVOTEC.Repositories.Fvci
            
             var sql = @"exec sp_GetBankDetails @ApplicationId";
             var parameters = new { ApplicationId = applicationId };
-            var details = await _dbContext.QuerySingleAsync<FvciIsBank>(sql, parameters);
+            var details = await _dbContext.QuerySingleOrDefaultAsync<FvciIsBank>(sql, parameters);
             return details;
         }
 
@@ -274,7 +274,7 @@ namespace SELVOTEC.Repositories.Fvci
         {
             var sql = @"exec sp_GetViolationDetails @ApplicationId";
             var parameters = new { ApplicationId = applicationId };
-            FvciIncidentsOfLawViolation? details = await _dbContext.QuerySingleAsync<FvciIncidentsOfLawViolation>(sql, parameters);
+            FvciIncidentsOfLawViolation? details = await _dbContext.QuerySingleOrDefaultAsync<FvciIncidentsOfLawViolation>(sql, parameters);
             return details;
         }
     }

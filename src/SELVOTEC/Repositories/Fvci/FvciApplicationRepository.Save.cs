@@ -51,7 +51,7 @@ namespace SELVOTEC.Repositories.Fvci
             parameters.Add("@DeclarationUndertakingDetailsJson", ToJson(application.DeclarationUndertakingDetails));
             parameters.Add("@SubClassDetailsJson", ToJson(application.SubClassDetails));
 
-            return await _dbContext.QuerySingleAsync<string>("sp_SaveDraftFvciApplication", parameters, commandType: CommandType.StoredProcedure);
+            return await _dbContext.QuerySingleOrDefaultAsync<string>("sp_SaveDraftFvciApplication", parameters, commandType: CommandType.StoredProcedure);
         }
 
         private static string? ToJson(object? section) =>

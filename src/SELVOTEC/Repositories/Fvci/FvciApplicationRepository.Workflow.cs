@@ -14,19 +14,17 @@ namespace SELVOTEC.Repositories.Fvci
 
         #region PrivateMethods
 
-        #region PrivateMethon
 
         private async Task<FvciGlobalCustodianDetails> GetGlobalCustodianDetailsAsync(string applicationId)
         {
-            // Dapper's QuerySingleAsync throws when the procedure returns no rows or more than
-            // one. The single-row section readers here therefore require exactly one row per
-            // application.
-            return await _dbContext.QuerySingleAsync<FvciGlobalCustodianDetails>("exec sp_GetGlobalCustodianDetails @ApplicationId", new { @ApplicationId = applicationId });
+            // The single-row section readers here give null when the procedure returns no row, and
+            // throw when it returns more than one.
+            return await _dbContext.QuerySingleOrDefaultAsync<FvciGlobalCustodianDetails>("exec sp_GetGlobalCustodianDetails @ApplicationId", new { @ApplicationId = applicationId });
         }
 
         private async Task<FvciRegulatoryAuthorityDetails> GetRegulatoryAuthorityAsync(string applicationId)
         {
-            return await _dbContext.QuerySingleAsync<FvciRegulatoryAuthorityDetails>("exec sp_GetRegulatoryAuthority @ApplicationId", new { @ApplicationId = applicationId });
+            return await _dbContext.QuerySingleOrDefaultAsync<FvciRegulatoryAuthorityDetails>("exec sp_GetRegulatoryAuthority @ApplicationId", new { @ApplicationId = applicationId });
         }
         public async Task<IEnumerable<FvciKycDocument>> GetKycDocumentsAsync(string applicationId)
         {
@@ -37,8 +35,8 @@ namespace SELVOTEC.Repositories.Fvci
 
         public async Task<FvciKycDocument> GetDocumentByPathAsync(string applicationId, string filePath)
         {
-            // Throws unless exactly one document matches this application and path.
-            return await _dbContext.QuerySingleAsync<FvciKycDocument>(
+            // Null when no document matches this application and path; throws when several do.
+            return await _dbContext.QuerySingleOrDefaultAsync<FvciKycDocument>(
                 "exec sp_GetKycDocumentByPath @ApplicationId, @FilePath",
                 new { ApplicationId = applicationId, FilePath = filePath }
             );
@@ -48,13 +46,13 @@ namespace SELVOTEC.Repositories.Fvci
             string sql = @"EXEC sp_getfvicregistrationdetails @ApplicationId";
 
 
-            return await _dbContext.QuerySingleAsync<FvicRegistrationDetails>(sql, new { ApplicationId = applicationId });
+            return await _dbContext.QuerySingleOrDefaultAsync<FvicRegistrationDetails>(sql, new { ApplicationId = applicationId });
         }
         private async Task<FvciIncomeDetails> GetIncomeDetailsAsync(string applicationId)
         {
             string sql = "EXEC sp_getfvciincomedetails @ApplicationId";
 
-            return await _dbContext.QuerySingleAsync<FvciIncomeDetails>(sql, new { ApplicationId = applicationId });
+            return await _dbContext.QuerySingleOrDefaultAsync<FvciIncomeDetails>(sql, new { ApplicationId = applicationId });
         }
 
         private async Task<IEnumerable<FvciEkycBenificialOwnerDetails>> GetBeneficialOwnerDetailsAsync(string applicationId)
@@ -69,9 +67,8 @@ namespace SELVOTEC.Repositories.Fvci
             string sql = "EXEC sp_getfvciownershipdetails @ApplicationId";
 
 
-            return await _dbContext.QuerySingleAsync<FvciOwnershipDetails>(sql, new { ApplicationId = applicationId });
+            return await _dbContext.QuerySingleOrDefaultAsync<FvciOwnershipDetails>(sql, new { ApplicationId = applicationId });
         }
-        #endregion
 
         /// <summary>
         /// Checks that the draft application belongs to this user. The schema name comes from a
@@ -86,7 +83,7 @@ namespace SELVOTEC.Repositories.Fvci
             FROM {_schemaName}.draft_fvci_applications 
             WHERE application_id = @ApplicationId AND user_id = @UserId";
 
-                int count = await _dbContext.QuerySingleAsync<int>(sql, new { ApplicationId = applicationId, UserId = userId });
+                int count = await _dbContext.QuerySingleOrDefaultAsync<int>(sql, new { ApplicationId = applicationId, UserId = userId });
 
                 // Any matching row counts, so duplicate draft rows would also return true.
                 return count > 0;
@@ -105,13 +102,13 @@ namespace SELVOTEC.Repositories.Fvci
 
             // Both ids go to the procedure, so the row is looked up for that user as well as the
             // application. A non-matching pair gives null.
-            return await _dbContext.QuerySingleAsync<FvciApplication>(sql, new { ApplicationId = applicationId, UserId = userId });
+            return await _dbContext.QuerySingleOrDefaultAsync<FvciApplication>(sql, new { ApplicationId = applicationId, UserId = userId });
         }
 
         private async Task<FvicKycDetails> GetKycDetailsAsync(string applicationId)
         {
             string sql = @"EXEC sp_getfvickycdetails @ApplicationId";
-            return await _dbContext.QuerySingleAsync<FvicKycDetails>(sql, new { ApplicationId = applicationId });
+            return await _dbContext.QuerySingleOrDefaultAsync<FvicKycDetails>(sql, new { ApplicationId = applicationId });
         }
         private async Task<IEnumerable<FvciKycLeiDetails>> GetKycLeiDetailsAsync(string applicationId)
         {
@@ -131,31 +128,31 @@ namespace SELVOTEC.Repositories.Fvci
         private async Task<FvciEkycContactDetails> GetContactDetailsAsync(string applicationId)
         {
             string sql = @"EXEC sp_GetContactDetails @ApplicationId";
-            return await _dbContext.QuerySingleAsync<FvciEkycContactDetails>(sql, new { ApplicationId = applicationId });
+            return await _dbContext.QuerySingleOrDefaultAsync<FvciEkycContactDetails>(sql, new { ApplicationId = applicationId });
         }
 
         private async Task<FvciInvestmentManagerDetails> GetInvestmentManagerDetailsAsync(string applicationId)
         {
             string sql = @"EXEC sp_GetInvestmentManagerDetails @ApplicationId";
-            return await _dbContext.QuerySingleAsync<FvciInvestmentManagerDetails>(sql, new { ApplicationId = applicationId });
+            return await _dbContext.QuerySingleOrDefaultAsync<FvciInvestmentManagerDetails>(sql, new { ApplicationId = applicationId });
         }
 
         private async Task<FvciComplianceOfficerDetails> GetComplianceOfficerDetailsAsync(string applicationId)
         {
             string sql = @"EXEC sp_GetComplianceOfficerDetails @ApplicationId";
-            return await _dbContext.QuerySingleAsync<FvciComplianceOfficerDetails>(sql, new { ApplicationId = applicationId });
+            return await _dbContext.QuerySingleOrDefaultAsync<FvciComplianceOfficerDetails>(sql, new { ApplicationId = applicationId });
         }
 
         private async Task<FvciComplianceOfficerEmail> GetComplianceOfficerEmailAsync(string applicationId)
         {
             string sql = @"EXEC sp_GetComplianceOfficerEmail @ApplicationId";
-            return await _dbContext.QuerySingleAsync<FvciComplianceOfficerEmail>(sql, new { ApplicationId = applicationId });
+            return await _dbContext.QuerySingleOrDefaultAsync<FvciComplianceOfficerEmail>(sql, new { ApplicationId = applicationId });
         }
 
         #endregion
 
 
-        #region PublicMethon
+        #region PublicMethods
         /// <summary>
         /// Lists applications as sp_getapplications filters them for the given role and user. On
         /// any exception this returns null rather than throwing, so callers must handle null.
@@ -187,23 +184,14 @@ namespace SELVOTEC.Repositories.Fvci
         {
             try
             {
-                bool isUpdate = true;
+                string sql = "sp_InsertFromDraft";
 
-                if (isUpdate)
-                {
-                    // Update existing application
-                    string sql = "sp_InsertFromDraft";
+                var parameters = new DynamicParameters();
+                // A null, empty or whitespace id reaches the procedure as a database NULL, not
+                // as an empty string.
+                parameters.Add("@ApplicationID", string.IsNullOrWhiteSpace(applicationId) ? null : applicationId);
 
-                    var parameters = new DynamicParameters();
-                    // A null, empty or whitespace id reaches the procedure as a database NULL, not
-                    // as an empty string.
-                    parameters.Add("@ApplicationID", string.IsNullOrWhiteSpace(applicationId) ? null : applicationId);
-
-                    await _dbContext.ExecuteAsync(sql, parameters, commandType: CommandType.StoredProcedure);
-
-
-                }
-
+                await _dbContext.ExecuteAsync(sql, parameters, commandType: CommandType.StoredProcedure);
 
                 return applicationId;
             }
@@ -239,11 +227,11 @@ namespace SELVOTEC.Repositories.Fvci
                         int newStatus = 3;
                         // Steps back by exactly one stage; for example, an application at stage 4
                         // returns to stage 3. No lower bound is checked here.
-                        int nextStage = app.CurrentStageId - 1;
+                        int previousStage = app.CurrentStageId - 1;
                         
                         var updateParams = new DynamicParameters();
                         updateParams.Add("@application_id", applicationId, DbType.Int32);
-                        updateParams.Add("@current_stage_id", nextStage, DbType.Int32);
+                        updateParams.Add("@current_stage_id", previousStage, DbType.Int32);
                         updateParams.Add("@status", newStatus, DbType.Int32);
 
                         string updateSql = $@"
@@ -320,9 +308,9 @@ namespace SELVOTEC.Repositories.Fvci
             {
                 _logger.LogInformation("Updating certificate details for ApplicationId: {ApplicationId}, AsmId: {AsmId}, UserId: {userId}", applicationId, asmid, userId);
 
-                string sql1 = "sp_UpdateCertificateDetails";
                 // Call stored procedure to update certificate details
-                string sql2 = "sp_UpdateFVCIRegNo";
+                string certificateProcedure = "sp_UpdateCertificateDetails";
+                string regNoProcedure = "sp_UpdateFVCIRegNo";
                 var parameters = new DynamicParameters();
                 parameters.Add("@application_id", applicationId, DbType.Int32);
                 parameters.Add("@cert_serial_no", cert_serial_no, DbType.String);
@@ -335,7 +323,7 @@ namespace SELVOTEC.Repositories.Fvci
 
                 using (var connection = _dbContext.CreateConnection())
                 {
-                    await connection.ExecuteAsync(sql1, parameters, commandType: CommandType.StoredProcedure);
+                    await connection.ExecuteAsync(certificateProcedure, parameters, commandType: CommandType.StoredProcedure);
 
 
                     bool isSuccess = parameters.Get<bool>("@Success");
@@ -352,17 +340,17 @@ namespace SELVOTEC.Repositories.Fvci
                     _logger.LogInformation("Certificate updated successfully. Now updating reg_no...");
 
                     // Now call the second SP to update reg_no
-                    var parameters2 = new DynamicParameters();
-                    parameters2.Add("@application_id", applicationId, DbType.Int32);
-                    parameters2.Add("@Success", dbType: DbType.Boolean, direction: ParameterDirection.Output);
-                    parameters2.Add("@ResponseMessage", dbType: DbType.String, size: 255, direction: ParameterDirection.Output);
+                    var regNoParameters = new DynamicParameters();
+                    regNoParameters.Add("@application_id", applicationId, DbType.Int32);
+                    regNoParameters.Add("@Success", dbType: DbType.Boolean, direction: ParameterDirection.Output);
+                    regNoParameters.Add("@ResponseMessage", dbType: DbType.String, size: 255, direction: ParameterDirection.Output);
 
                     // This second call uses a fresh parameter set that passes only the application
                     // id along with its own output parameters.
-                    await connection.ExecuteAsync(sql2, parameters2, commandType: CommandType.StoredProcedure);
+                    await connection.ExecuteAsync(regNoProcedure, regNoParameters, commandType: CommandType.StoredProcedure);
 
-                    bool regNoSuccess = parameters2.Get<bool>("@Success");
-                    string regMessage = parameters2.Get<string>("@ResponseMessage");
+                    bool regNoSuccess = regNoParameters.Get<bool>("@Success");
+                    string regMessage = regNoParameters.Get<string>("@ResponseMessage");
 
                     if (!regNoSuccess)
                     {

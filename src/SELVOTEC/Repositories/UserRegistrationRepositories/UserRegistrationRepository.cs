@@ -59,7 +59,7 @@ namespace SELVOTEC.Repositories.UserRegistrationRepositories
                 // step with the procedure's parameter list.
                 var sqlQuery = @"exec SP_RegisterUserCombined  @Number, @Useras, @EntityName, @SpecifyReg, @LeiRegNo, @LeiDetails, @User_Name_FPIAPP, @GCName, @GCRegNo, @GCUserName, @Address1, @Address2, @Address3, @City, @State, @Pincode, @Country, @CountryCode, @AreaCode, @UserName, @Password, @NewPassword, @SpecifyOther, @DOB";
 
-                var result = await _dbContext.QuerySingleAsync<SPResult>(
+                var result = await _dbContext.QuerySingleOrDefaultAsync<SPResult>(
                     sqlQuery,
                     new
                     {
@@ -133,7 +133,7 @@ namespace SELVOTEC.Repositories.UserRegistrationRepositories
                 var sp_query = $"exec SP_GetUserRegistrationIdByEmail @EmailId, @IsVerified";
                 _logger.LogInformation("query {query}", sp_query);
 
-                var result = await _dbContext.QuerySingleAsync<int>(
+                var result = await _dbContext.QuerySingleOrDefaultAsync<int>(
                     sp_query,
                     new
                     {
@@ -158,8 +158,8 @@ namespace SELVOTEC.Repositories.UserRegistrationRepositories
         {
             try
             {
-                // QuerySingleAsync gives null when the procedure returns no row.
-                var result = await _dbContext.QuerySingleAsync<UserRegistration?>(
+                // QuerySingleOrDefaultAsync gives null when the procedure returns no row.
+                var result = await _dbContext.QuerySingleOrDefaultAsync<UserRegistration?>(
                     $"exec SP_GetUserRegistrationByEmail @EmailId",
                     new { EmailId = email_id }, commandType: CommandType.Text);
 
@@ -262,7 +262,7 @@ namespace SELVOTEC.Repositories.UserRegistrationRepositories
             {
                 // Unlike the other calls, this one names the procedure directly and binds
                 // parameters by name.
-                var result = await _dbContext.QuerySingleAsync<SPResult>(
+                var result = await _dbContext.QuerySingleOrDefaultAsync<SPResult>(
                 "SP_ApproveUserRegistration",
                 new { UrId = urId, AdminDpId = adminDpId }, commandType: CommandType.StoredProcedure);
 
@@ -304,7 +304,7 @@ namespace SELVOTEC.Repositories.UserRegistrationRepositories
         {
             try
             {
-                var result = await _dbContext.QuerySingleAsync<SPResult>(
+                var result = await _dbContext.QuerySingleOrDefaultAsync<SPResult>(
                   $"exec SP_RejectUserRegistration @UrId, @AdminDpId",
                       new { UrId = urId, AdminDpId = adminDpId }, commandType: CommandType.Text
                 );
