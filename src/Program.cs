@@ -13,9 +13,9 @@ internal class Program
         // Register CORS FIRST
         builder.Services.AddCors(options =>
         {
-            options.AddPolicy("AllowAll", builder =>
+            options.AddPolicy("AllowAll", policy =>
             {
-                builder.AllowAnyOrigin()
+                policy.AllowAnyOrigin()
                        .AllowAnyMethod()
                        .AllowAnyHeader();
             });

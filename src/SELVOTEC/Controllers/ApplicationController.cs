@@ -69,7 +69,6 @@ namespace SELVOTEC.Controllers
                     _logger.LogError("User role not found for userId: {UserId}", userId);
                     return Unauthorized(Helpers.ResponseHelper.CreateResponse(HttpStatusCode.Unauthorized, false, "Invalid user role."));
                 }
-                string rolecode = role.role_code;
 
                 string savedApplicationId = await _applicationrepository.SaveFvciApplicationAsync(application, userId, userPermissions.Select(i => i.PermissionCode).ToList());
 
@@ -140,9 +139,9 @@ namespace SELVOTEC.Controllers
                     _logger.LogError("User role not found for userId: {UserId}", userId);
                     return Unauthorized(Helpers.ResponseHelper.CreateResponse(HttpStatusCode.Unauthorized, false, "Invalid user role."));
                 }
-                string rolecode = role.role_code;
+                string roleCode = role.role_code;
 
-                string savedApplicationId = await _applicationrepository.UpdateApplicationAsync(application, rolecode);
+                string savedApplicationId = await _applicationrepository.UpdateApplicationAsync(application, roleCode);
 
                 var response = Helpers.ResponseHelper.CreateResponse(HttpStatusCode.OK, true, "Application saved or updated successfully", new { applicationId = savedApplicationId });
                 return Ok(response);

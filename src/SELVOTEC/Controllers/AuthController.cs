@@ -68,7 +68,7 @@ namespace SELVOTEC.Controllers
                     return BadRequest(ResponseHelper.CreateValidationErrorResponse(ModelState));
                 }
 
-                var result = await _userRegistrationRepository.RegisterUserAsyncNew(userDto);
+                var result = await _userRegistrationRepository.RegisterUserAsync(userDto);
                 if (result.Status == "SUCCESS")
                 {
                     return Ok(ResponseHelper.CreateResponse(HttpStatusCode.Created, true, "User registered successfully!", new { EmailId = userDto.email_id }));
@@ -269,8 +269,7 @@ namespace SELVOTEC.Controllers
         [HttpPut("update-ddp")]
         public async Task<IActionResult> UpdateDDP([FromHeader(Name = "Authorization")] string authorizationHeader, [FromBody] UpdateDdpDto request)
         {
-            string _bearerToken = authorizationHeader;
-            _logger.LogInformation("Received Token: {HasToken}", !string.IsNullOrEmpty(_bearerToken));
+            _logger.LogInformation("Received Token: {HasToken}", !string.IsNullOrEmpty(authorizationHeader));
             
 
             try
@@ -383,9 +382,9 @@ namespace SELVOTEC.Controllers
 
             try
             {
-                int userRegisteredCount = await _userRegistrationRepository.GetUserRegistrationIdAsync(email, true);
-                int userRegistrationId = userRegisteredCount < 1 ? await _userRegistrationRepository.GetUserRegistrationIdAsync(email, false): await _userRegistrationRepository.GetUserRegistrationIdAsync(email, true);
-                int userId = await _userRepository.GetUserRegistrationIdAsync(email);
+                int verifiedRegistrationId = await _userRegistrationRepository.GetUserRegistrationIdAsync(email, true);
+                int userRegistrationId = verifiedRegistrationId < 1 ? await _userRegistrationRepository.GetUserRegistrationIdAsync(email, false): await _userRegistrationRepository.GetUserRegistrationIdAsync(email, true);
+                int userId = await _userRepository.GetUserIdAsync(email);
                 if (userRegistrationId == 0 && userId == 0)
                 {
                     _logger.LogWarning("No user found with email: {Email}", email);
@@ -436,9 +435,9 @@ namespace SELVOTEC.Controllers
         {
             try
             {
-                int userRegisteredCount = await _userRegistrationRepository.GetUserRegistrationIdAsync(request.email_id, true);
-                int userRegistrationId = userRegisteredCount < 1 ? await _userRegistrationRepository.GetUserRegistrationIdAsync(request.email_id, false) : await _userRegistrationRepository.GetUserRegistrationIdAsync(request.email_id, true);
-                int userId = await _userRepository.GetUserRegistrationIdAsync(request.email_id);
+                int verifiedRegistrationId = await _userRegistrationRepository.GetUserRegistrationIdAsync(request.email_id, true);
+                int userRegistrationId = verifiedRegistrationId < 1 ? await _userRegistrationRepository.GetUserRegistrationIdAsync(request.email_id, false) : await _userRegistrationRepository.GetUserRegistrationIdAsync(request.email_id, true);
+                int userId = await _userRepository.GetUserIdAsync(request.email_id);
                 if (userRegistrationId == 0 && userId == 0)
                 {
                     return NotFound(ResponseHelper.CreateResponse(HttpStatusCode.NotFound, false, "User not found."));
@@ -468,7 +467,7 @@ namespace SELVOTEC.Controllers
         }
 
         [HttpPost("forgot-password/set-new-password")]
-        public async Task<IActionResult> ResetPassword(
+        public async Task<IActionResult> SetNewPassword(
     [FromHeader(Name = "Authorization")] string authHeader,
     [FromBody] SetNewPasswordDto request)
         {
@@ -493,14 +492,14 @@ namespace SELVOTEC.Controllers
                 }
 
                 // ✅ Proceed with password reset
-                var resetResponse = await _authService.SetNewPasswordAsync(userId, request.NewPassword);
-                if (!resetResponse.Success)
+                var setPasswordResponse = await _authService.SetNewPasswordAsync(userId, request.NewPassword);
+                if (!setPasswordResponse.Success)
                 {
-                    return StatusCode(resetResponse.StatusCode, resetResponse);
+                    return StatusCode(setPasswordResponse.StatusCode, setPasswordResponse);
                 }
 
                 await _sessionRepository.InvalidatePreviousSession(userId);
-                return Ok(resetResponse);
+                return Ok(setPasswordResponse);
             }
             catch (Exception ex)
             {

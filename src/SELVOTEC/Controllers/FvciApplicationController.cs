@@ -130,13 +130,13 @@ namespace SELVOTEC.Controllers
                     return NotFound("Application not found.");
                 }
 
-                // 1. PDF Generate karo
+                // PDF Generate karo
                 var pdfBytes = _pdfTemplateService.GeneratePdfFromFvciApplication(application);
 
-                // 2. Filename define karo
+                // Filename define karo
                 var fileName = $"{applicationId}_Generated_FVCI.pdf";
 
-                // 3. PDF bhej do
+                // PDF bhej do
                 return File(pdfBytes, "application/pdf", fileName);
             }
             catch (Exception ex)
@@ -373,7 +373,7 @@ namespace SELVOTEC.Controllers
         }
 
         [HttpPost("DeleteFileAsync")]
-        public async Task<IActionResult> DeleteFileAsync([FromBody] DTOs.Fvci.DeleteFileRequest request)
+        public async Task<IActionResult> DeleteFileAsync([FromBody] DeleteFileRequest request)
         {
             try
             {

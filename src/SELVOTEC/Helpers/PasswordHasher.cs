@@ -36,9 +36,9 @@ namespace SELVOTEC.Helpers
                     // Combine the password and MD5 salt
                     byte[] mdHashedBytes;
                     #pragma warning disable CA5351
-                    using (MD5 sha256 = MD5.Create())
+                    using (MD5 md5 = MD5.Create())
                     {
-                        mdHashedBytes = sha256.ComputeHash(Encoding.UTF8.GetBytes(mdSalt + password));
+                        mdHashedBytes = md5.ComputeHash(Encoding.UTF8.GetBytes(mdSalt + password));
                     }
 
                     // Return the hashed password and salt in a format compatible with the database
@@ -83,7 +83,6 @@ namespace SELVOTEC.Helpers
                 if (useMd5)
                 {
                     // Hash the provided password with MD5
-                    #pragma warning disable CA5351
 
                     using MD5 md5 = MD5.Create();
                     byte[] computedHashBytes = md5.ComputeHash(Encoding.UTF8.GetBytes(parts[0] + password));

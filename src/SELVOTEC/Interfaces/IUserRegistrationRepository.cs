@@ -5,13 +5,13 @@ namespace SELVOTEC.Interfaces
 {
     public interface IUserRegistrationRepository
     {
-        Task<SPResult> RegisterUserAsyncNew(UserRegistrationDto user);
+        Task<SPResult> RegisterUserAsync(UserRegistrationDto user);
         /// <summary>
         /// By default looks up registrations not yet verified; pass true to find verified ones.
         /// </summary>
         Task<int> GetUserRegistrationIdAsync(string email_id, bool isVerified = false);
         Task<UserRegistration> GetUserByEmailAsync(string email_id);
-        Task<bool> SetVerificationFlagAsync(int user_id);
+        Task<bool> SetVerificationFlagAsync(int ur_id);
         Task<bool> UpdatePasswordAsync(int ur_id, string hashedPassword);
         Task<bool> UpdateDDPAsync(int ur_id, int ddpId);
 

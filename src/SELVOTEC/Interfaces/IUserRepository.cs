@@ -5,7 +5,7 @@ namespace SELVOTEC.Interfaces
 {
     public interface IUserRepository
     {
-        Task<int> GetUserRegistrationIdAsync(string email_id);
+        Task<int> GetUserIdAsync(string email_id);
         Task<User> GetUserByEmailAsync(string email_id);
         Task<bool> UpdatePasswordAsync(int userId, string hashedPassword);
         /// <summary>
@@ -13,6 +13,6 @@ namespace SELVOTEC.Interfaces
         /// </summary>
         Task<UserProfileDto> GetUserProfileByIdAsync(int userId);
         Task<bool> MarkUserAsForgotPasswordAsync(int userId, bool isForgotPassword);
-        Task<UserRolePermisison> GetUserRolePermisisonAsync(int user_id);
+        Task<UserRolePermission> GetUserRolePermissionAsync(int user_id);
     }
 }

@@ -43,7 +43,7 @@ namespace SELVOTEC.Models
         public string PermissionCode { get; set; }
     }
 
-    public class UserRolePermisison
+    public class UserRolePermission
     {
     }
 

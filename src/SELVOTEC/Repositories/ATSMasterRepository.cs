@@ -56,9 +56,8 @@ namespace SELVOTEC.Repositories
             try
             {
                 _logger.LogInformation("----------------1Received application Id: {@applicationId}", applicationId);
-                string storedProc1 = "sp_getPDFDatabyAppId";
-                var parameters1 = new DynamicParameters();
-                parameters1.Add("@ApplicationId", applicationId);
+                var parameters = new DynamicParameters();
+                parameters.Add("@ApplicationId", applicationId);
 
 
 
@@ -66,18 +65,10 @@ namespace SELVOTEC.Repositories
 
                 await connection.OpenAsync(); // Ensuring connection is open
 
-                var dbConnection = connection;
-                string commandText = storedProc1;
-                DynamicParameters queryParameters = parameters1;
-                PdfData? queryResult;
-                System.Nullable<CommandType> commandType = new System.Nullable<CommandType>(CommandType.StoredProcedure);
-
                 // Runs sp_getPDFDatabyAppId as a stored procedure with no transaction and the
                 // default timeout. Only the first row is mapped, and columns match PdfData
                 // properties by name.
-                queryResult = await dbConnection.QueryFirstOrDefaultAsync<PdfData>(commandText, queryParameters, null, null, commandType);
-
-                PdfData? pdfData = queryResult;
+                PdfData? pdfData = await connection.QueryFirstOrDefaultAsync<PdfData>("sp_getPDFDatabyAppId", parameters, commandType: CommandType.StoredProcedure);
 
                 // No row means the application has no PDF data; that case returns null rather than
                 // throwing.

@@ -76,7 +76,7 @@ namespace SELVOTEC.Repositories
             {
                 // The affected row count is not checked, so the method returns true whenever the
                 // procedure runs without throwing.
-                var result = await _dbContext.ExecuteAsync(
+                await _dbContext.ExecuteAsync(
                     @"EXEC SP_StoreSession @SessionId, @UserId, @Token, @ExpiresAt",
                     new { SessionId = sessionId.ToString(), UserId = userId, Token = token, ExpiresAt = expiresAt }
                 );

@@ -62,7 +62,7 @@ namespace SELVOTEC.Services
 
         public async Task<ResponseObject<string>> AuthenticateUserAsync(string email, string password)
         {
-            // 1️⃣ Check if old user and if password needs reset
+            // Check if old user and if password needs reset
 
             bool oldUser = await CheckIfOldUser(email, password);
             if (oldUser)
@@ -80,7 +80,7 @@ namespace SELVOTEC.Services
                 }
             }
 
-            // 2️⃣ Validate the user
+            // Validate the user
             var userData = await ValidateUserAsync(email, password);
             if (userData == null)
                 return ResponseHelper.CreateResponse<string>(
@@ -90,7 +90,7 @@ namespace SELVOTEC.Services
                 "Temporary password flag: {IsForgotPassword}", userData.is_forget_password
             );
 
-            // 3️⃣ Generate JWT token
+            // Generate JWT token
             return await _jwtTokenService.GenerateJwtToken(userData.user_id, email, userData.is_forget_password);
         }
         private async Task<bool> CheckIfOldUser(string email, string password)
@@ -145,7 +145,7 @@ namespace SELVOTEC.Services
         // 🔐 Authenticate via OTP (no password check)
         public async Task<ResponseObject<string>> AuthenticateUserViaOtpAsync(string email)
         {
-            int? user_id = await _userRepository.GetUserRegistrationIdAsync(email);
+            int? user_id = await _userRepository.GetUserIdAsync(email);
 
             if (user_id == null || user_id==0)
             {
@@ -201,7 +201,7 @@ namespace SELVOTEC.Services
             try
             {
                 var userRegistrationId = await _userRegistrationRepository.GetUserRegistrationIdAsync(email, false);
-                var userId = await _userRepository.GetUserRegistrationIdAsync(email);
+                var userId = await _userRepository.GetUserIdAsync(email);
 
                 if (userId == 0 && userRegistrationId == 0)
                 {

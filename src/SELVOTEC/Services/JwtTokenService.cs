@@ -142,11 +142,11 @@ namespace SELVOTEC.Services
                 var secretKey = Encoding.UTF8.GetBytes(_jwtSettings.Secret);
                 var issuer = _jwtSettings.Issuer;
                 var audience = _jwtSettings.Audience;
-                int offsetMinutes = 30;  // the registration token lives 30 minutes
+                int registrationTokenLifetimeMinutes = 30;  // the registration token lives 30 minutes
 
 
                 //no sessions stored for onboarding flow so not including jti 
-                var expiresAt = DateTime.UtcNow.AddMinutes(offsetMinutes);
+                var expiresAt = DateTime.UtcNow.AddMinutes(registrationTokenLifetimeMinutes);
 
 
 

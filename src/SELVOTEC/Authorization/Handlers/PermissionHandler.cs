@@ -26,7 +26,7 @@ namespace SELVOTEC.Authorization.Handlers
             AuthorizationHandlerContext context,
             PermissionRequirement requirement)
         {
-            // ? Get userId from JWT token
+            // Get userId from JWT token
             var userIdClaim = context.User.FindFirst(ClaimTypes.NameIdentifier);
             // Returning without Succeed leaves the requirement unmet, so the request is denied
             // unless another handler succeeds.
@@ -44,18 +44,15 @@ namespace SELVOTEC.Authorization.Handlers
             // Get permissions
             var userPermissions = await _permissionRepository.GetPermissionsByRoleIdAsync(user.role_id);
             var userPermissionCodes = userPermissions
-                .ToList()
                 .Select(p => p.PermissionCode)
                 .ToList();
 
-            // ? Use the Permissions property (from constructor)
+            // Use the Permissions property (from constructor)
             if (requirement.Permissions.Any(permission =>
                 userPermissionCodes.Contains(permission)))
             {
                 context.Succeed(requirement);
             }
-
-            await Task.CompletedTask;
         }
     }
 }

@@ -11,7 +11,7 @@ namespace SELVOTEC.Models.Fvci
         public DateTime UpdatedAt { get; set; }
         public int? Status { get; set; }
 
-        public FvicKycDetails? KycDetails { get; set; }
+        public FvciKycDetails? KycDetails { get; set; }
         public List<FvciKycLeiDetails>? KycLeiDetails { get; set; }
         public List<FvciAddressDetails>? AddressDetails { get; set; }
         public List<FvciTelephoneNumberDetails>? TelephoneNumberDetails { get; set; }
@@ -20,7 +20,7 @@ namespace SELVOTEC.Models.Fvci
         public List<FvciEkycBenificialOwnerDetails>? EkycBenificialOwnerDetails { get; set; }
         public FvciOwnershipDetails? OwnershipDetails { get; set; }
         public FvciIncomeDetails? IncomeDetails { get; set; }
-        public FvicRegistrationDetails? RegistrationDetails { get; set; }
+        public FvciRegistrationDetails? RegistrationDetails { get; set; }
         public List<FvciKycDocument>? KycDocuments { get; set; }
         public FvciBenificialOwnershipByControl? BenificialOwnershipByControl { get; set; }
         public List<FvciBenificialOwnershipByControlBoDetails>? BenificialOwnershipByControlBoDetails { get; set; }

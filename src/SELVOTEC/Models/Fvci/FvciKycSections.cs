@@ -1,6 +1,6 @@
 namespace SELVOTEC.Models.Fvci
 {
-    public class FvicKycDetails
+    public class FvciKycDetails
     {
         public string? Name { get; set; }
         public bool HasOtherName { get; set; }

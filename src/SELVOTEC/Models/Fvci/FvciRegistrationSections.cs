@@ -1,6 +1,6 @@
 namespace SELVOTEC.Models.Fvci
 {
-    public class FvicRegistrationDetails
+    public class FvciRegistrationDetails
     {
         public int TypeOfApplicant { get; set; }
         public string? OtherTypeOfApplicant { get; set; }

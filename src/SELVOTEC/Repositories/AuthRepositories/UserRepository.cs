@@ -24,7 +24,7 @@ namespace SELVOTEC.Repositories.AuthRepositories
             _logger = logger;
         }
 
-        public async Task<int> GetUserRegistrationIdAsync(string email_id)
+        public async Task<int> GetUserIdAsync(string email_id)
         {
             try
             {
@@ -77,11 +77,11 @@ namespace SELVOTEC.Repositories.AuthRepositories
         /// Unlike the profile lookup, failures here are rethrown as InvalidOperationException with
         /// the original as inner exception.
         /// </summary>
-        public async Task<UserRolePermisison?> GetUserRolePermisisonAsync(int user_id)
+        public async Task<UserRolePermission?> GetUserRolePermissionAsync(int user_id)
         {
             try
             {
-                var result = await _dbContext.QuerySingleOrDefaultAsync<UserRolePermisison>(
+                var result = await _dbContext.QuerySingleOrDefaultAsync<UserRolePermission>(
                     $"exec SP_GetUserRolePermission @UserID",
                     new { UserID = user_id }, commandType: CommandType.Text);
 

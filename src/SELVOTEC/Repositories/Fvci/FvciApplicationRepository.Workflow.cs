@@ -41,12 +41,12 @@ namespace SELVOTEC.Repositories.Fvci
                 new { ApplicationId = applicationId, FilePath = filePath }
             );
         }
-        private async Task<FvicRegistrationDetails> GetRegistrationDetailsAsync(string applicationId)
+        private async Task<FvciRegistrationDetails> GetRegistrationDetailsAsync(string applicationId)
         {
             string sql = @"EXEC sp_getfvicregistrationdetails @ApplicationId";
 
 
-            return await _dbContext.QuerySingleOrDefaultAsync<FvicRegistrationDetails>(sql, new { ApplicationId = applicationId });
+            return await _dbContext.QuerySingleOrDefaultAsync<FvciRegistrationDetails>(sql, new { ApplicationId = applicationId });
         }
         private async Task<FvciIncomeDetails> GetIncomeDetailsAsync(string applicationId)
         {
@@ -105,10 +105,10 @@ namespace SELVOTEC.Repositories.Fvci
             return await _dbContext.QuerySingleOrDefaultAsync<FvciApplication>(sql, new { ApplicationId = applicationId, UserId = userId });
         }
 
-        private async Task<FvicKycDetails> GetKycDetailsAsync(string applicationId)
+        private async Task<FvciKycDetails> GetKycDetailsAsync(string applicationId)
         {
             string sql = @"EXEC sp_getfvickycdetails @ApplicationId";
-            return await _dbContext.QuerySingleOrDefaultAsync<FvicKycDetails>(sql, new { ApplicationId = applicationId });
+            return await _dbContext.QuerySingleOrDefaultAsync<FvciKycDetails>(sql, new { ApplicationId = applicationId });
         }
         private async Task<IEnumerable<FvciKycLeiDetails>> GetKycLeiDetailsAsync(string applicationId)
         {

@@ -35,7 +35,7 @@ namespace SELVOTEC.Repositories.UserRegistrationRepositories
             _configuration = configuration;
         }
 
-        public async Task<SPResult> RegisterUserAsyncNew(UserRegistrationDto user)
+        public async Task<SPResult> RegisterUserAsync(UserRegistrationDto user)
         {
             try
             {
@@ -43,8 +43,8 @@ namespace SELVOTEC.Repositories.UserRegistrationRepositories
 
                 // Both hashes are made from the same plain password; only the useMd5 flag
                 // differs between them.
-                var hashedPassword = _passwordHasher.HashPassword(user.password, false);
-                var hashedNewPassword = _passwordHasher.HashPassword(user.password, useMd5: true);
+                var hashedNewPassword = _passwordHasher.HashPassword(user.password, false);
+                var hashedPassword = _passwordHasher.HashPassword(user.password, useMd5: true);
                 // This id is the Windows time zone name; on a host that only knows IANA ids the
                 // lookup can throw, which lands in the catch and returns an ERROR result.
                 var indiaTimeZone = TimeZoneInfo.FindSystemTimeZoneById("India Standard Time");
@@ -83,8 +83,8 @@ namespace SELVOTEC.Repositories.UserRegistrationRepositories
                         CountryCode = user.country_code,
                         AreaCode = user.area_code,
                         UserName = user.email_id,
-                        Password = hashedNewPassword,
-                        NewPassword = hashedPassword,
+                        Password = hashedPassword,
+                        NewPassword = hashedNewPassword,
                         SpecifyOther = user.specify_other,
                         DOB = indianDateTime
                     },
@@ -174,21 +174,21 @@ namespace SELVOTEC.Repositories.UserRegistrationRepositories
 
 
         /// <summary>
-        /// Returns false only when the call throws; a user id that matches no row still gives true.
+        /// Returns false only when the call throws; a registration id that matches no row still gives true.
         /// </summary>
-        public async Task<bool> SetVerificationFlagAsync(int user_id)
+        public async Task<bool> SetVerificationFlagAsync(int ur_id)
         {
             try
             {
                 await _dbContext.ExecuteAsync(
                     $"exec SP_SetVerificationFlag @UserId",
-                    new { UserId = user_id }, commandType: CommandType.Text);
+                    new { UserId = ur_id }, commandType: CommandType.Text);
 
                 return true;
             }
             catch (Exception ex)
             {
-                _logger.LogError(ex, "Error occurred while setting verification flag for user ID: {UserId}", user_id);
+                _logger.LogError(ex, "Error occurred while setting verification flag for user ID: {UserId}", ur_id);
                 return false;
             }
         }
