@@ -20,9 +20,7 @@ public partial class PdfGeneratorService : IPdfGeneratorService
     {
         AddCenteredText(document, "PART A", arialBoldFont);
         AddCenteredText(document, "FORM A", arialBoldFont);
-        // The last argument is a width derived from A4, which is 595 points wide. 0.75 gives about
-        // 446 points, so the long titles wrap into a centred block. 0.1 gives about 60 points for
-        // the short regulation reference.
+        // AddHeadingParagraph only centres the text; its last argument is not used.
         AddHeadingParagraph(document, "Securities and Exchange Board of India (Foreign Venture Capital Investors) Regulations, 2000", arialBoldFont, PageSize.A4.Width * 0.75f);
         AddHeadingParagraph(document, "[See regulation 3(2)]", arialFont, PageSize.A4.Width * 0.1f);
         AddHeadingParagraph(document, "Application Form for Grant of Certificate of Registration as Foreign Venture Capital Investor (FVCI)", arialBoldFont, PageSize.A4.Width * 0.75f);
